@@ -1,0 +1,651 @@
+using System;
+using System.Diagnostics.Eventing.Reader;
+using System.IO;
+using System.Media;
+using System.Security.Cryptography;
+using System.Security.Principal;
+using System.ServiceProcess;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using System.Security.AccessControl;
+using Environment = System.Environment;
+
+namespace WindowsDynamicRegistryTweaker
+{
+    public partial class Form1 : Form
+    {
+        
+
+#region Antivir
+        private void ClearAntivirLogs(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                
+                string AntivirLogFilesLocation = partitionRoot + "\\ProgramData\\Avira\\AntiVir Desktop\\LOGFILES";
+                if (Directory.Exists(AntivirLogFilesLocation))
+                {
+                    try
+                    {
+                        string[] antivirLogfiles = Directory.GetFiles(AntivirLogFilesLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < antivirLogfiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(antivirLogfiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(antivirLogfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned Antivir Logs: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Antivir Logs: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+        private void ClearAntivirReports(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+           
+                string AntivirReportFilesLocation = partitionRoot + "\\ProgramData\\Avira\\AntiVir Desktop\\REPORTS";
+
+                if (Directory.Exists(AntivirReportFilesLocation))
+                {
+                    try
+                    {
+                        string[] antivirReportfiles = Directory.GetFiles(AntivirReportFilesLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < antivirReportfiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(antivirReportfiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(antivirReportfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned Antivir Reports: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Antivir Reports: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+        private void ClearAntivirTemp(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+
+
+                string AntivirTempFilesLocation = partitionRoot + "ProgramData\\Avira\\AntiVir Desktop\\TEMP";
+
+                if (Directory.Exists(AntivirTempFilesLocation))
+                {
+                    try
+                    {
+                        string[] antivirTempFiles = Directory.GetFiles(AntivirTempFilesLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < antivirTempFiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(antivirTempFiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(antivirTempFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned Antivir Temporary Files: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Antivir Temporary Files: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+#endregion
+#region DVDShrink
+        private void ClearDVDShrinkAnalysisResults(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+
+                string DVDShrinkAnalysisResultsLocation = partitionRoot + "\\ProgramData\\DVD Shrink";
+                if (Directory.Exists(DVDShrinkAnalysisResultsLocation))
+                {
+                    try
+                    {
+                        string[] DVDShrinkAnalysisResultsFiles = Directory.GetFiles(DVDShrinkAnalysisResultsLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < DVDShrinkAnalysisResultsFiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(DVDShrinkAnalysisResultsFiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(DVDShrinkAnalysisResultsFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned DVDShrink Analysis Results: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed DVDShrink Analysis Results: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+#endregion
+#region 3DMark Vantage
+        private void Clear3DMarkVantageCache(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+
+                string DVDShrinkAnalysisResultsLocation = partitionRoot + "\\ProgramData\\Futuremark\\3DMark Vantage";
+                if (Directory.Exists(DVDShrinkAnalysisResultsLocation))
+                {
+                    try
+                    {
+                        string[] DVDShrinkAnalysisResultsFiles = Directory.GetFiles(DVDShrinkAnalysisResultsLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < DVDShrinkAnalysisResultsFiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(DVDShrinkAnalysisResultsFiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(DVDShrinkAnalysisResultsFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned 3DMark Vantage Cache: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed 3DMark Vantage Cache: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+#endregion
+#region AdAware
+        private void ClearAdAwareLogs(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long bytes = 0;
+                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsPartition);
+
+                string AdAwareLogFilesLocation = partitionRoot + "\\ProgramData\\Lavasoft\\Ad-Aware\\Logs";
+                if (Directory.Exists(AdAwareLogFilesLocation))
+                {
+                    try
+                    {
+                        string[] adawareLogfiles = Directory.GetFiles(AdAwareLogFilesLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < adawareLogfiles.Length; i++)
+                        {
+                            FileInfo fi = new FileInfo(adawareLogfiles[i]);
+                            bytes += fi.Length;
+                            long fileSizeToBeCleaned = fi.Length;
+                            if (!analyze)
+                            {
+                                try { File.Delete(adawareLogfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                catch (Exception er) { Log("Error: " + er.Message); }
+                            }
+                            else cleanedBytes += fileSizeToBeCleaned;
+                        }
+                    }
+                    catch (Exception er) { Log("Error: " + er.Message); }
+                }
+                if (!analyze)
+                    Log("Cleaned AdAware Logs: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed AdAware Logs: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                 
+
+            }
+            catch (Exception er) { Log(er.Message); }
+        }
+#endregion
+#region Chrome
+        private void ClearTempInternetFilesChrome(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                if (!analyze && browserIsRunning(new string[] { "chrome" }))
+                {
+                    if (!chromeRunningWarningShown)
+                    {
+                        if (german)
+                            MessageBox.Show("Der Browser Chrome wird zur Zeit verwendet, bitte schließen sie Chrome und versuchen sie es erneut", "Browser aktiv", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        else
+                            MessageBox.Show("The browser Chrome currently in use, please close Chrome and retry", "Browser running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
+                    chromeRunningWarningShown = true;
+                    return;
+                }
+                long bytes = 0;
+                string HomeDirectory = System.Environment.GetEnvironmentVariable("HOMEDRIVE") + System.Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
+                string[] homeDirectoryFolders = Directory.GetDirectories(HomeDirectory);
+                string userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts = userDir.Split("\\".ToCharArray());
+                for (int i = 0; i < homeDirectoryFolders.Length; i++)
+                {
+                    string chromeTempInternetFilesLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default\\Cache";
+                    if (Directory.Exists(chromeTempInternetFilesLocation))
+                    {
+                        try
+                        {
+                            string[] chromeTempInternetFiles = Directory.GetFiles(chromeTempInternetFilesLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeTempInternetFiles.Length; j++)
+                            {
+                                FileInfo fi = new FileInfo(chromeTempInternetFiles[j]);
+                                bytes += fi.Length;
+                                long fileSizeToBeCleaned = fi.Length;
+                                if (!analyze)
+                                {
+                                    try { File.Delete(chromeTempInternetFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                    catch (Exception er) { Log("Error: " + er.Message); }
+                                }
+                                else cleanedBytes += fileSizeToBeCleaned;
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+
+                if (!analyze)
+                    Log("Cleaned Chrome Temporary Internet Files: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Chrome Temporary Internet Files: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                
+
+            }
+            catch (Exception er) { Log(er.Message); }
+
+        }
+        private void ClearHistoryChrome(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                if (!analyze && browserIsRunning(new string[] { "chrome" }))
+                {
+                    if (!chromeRunningWarningShown)
+                    {
+                        if (german)
+                            MessageBox.Show("Der Browser Chrome wird zur Zeit verwendet, bitte schließen sie Chrome und versuchen sie es erneut", "Browser aktiv", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        else
+                            MessageBox.Show("The browser Chrome currently in use, please close Chrome and retry", "Browser running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
+                    chromeRunningWarningShown = true;
+                    return;
+                }
+
+                long bytes = 0;
+                string HomeDirectory = System.Environment.GetEnvironmentVariable("HOMEDRIVE") + System.Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
+                string[] homeDirectoryFolders = Directory.GetDirectories(HomeDirectory);
+                string userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts = userDir.Split("\\".ToCharArray());
+                for (int i = 0; i < homeDirectoryFolders.Length; i++)
+                {
+                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("History") ||
+                                     chromeHistory[j].Contains("Thumbnails") ||
+                                     chromeHistory[j].Contains("Visited Links"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
+                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
+                userDirParts = userDir.Split("\\".ToCharArray());
+                foreach (var d in usersDirectories)
+                {
+                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("History"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+
+                if (!analyze)
+                    Log("Cleaned Chrome History: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Chrome History: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+
+            }
+            catch (Exception er) { Log(er.Message); }
+
+        }
+        private void ClearCookiesChrome(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                if (!analyze && browserIsRunning(new string[] { "chrome" }))
+                {
+                    if (!chromeRunningWarningShown)
+                    {
+                        if (german)
+                            MessageBox.Show("Der Browser Chrome wird zur Zeit verwendet, bitte schließen sie Chrome und versuchen sie es erneut", "Browser aktiv", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        else
+                            MessageBox.Show("The browser Chrome currently in use, please close Chrome and retry", "Browser running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
+                    chromeRunningWarningShown = true;
+                    return;
+                }
+
+                long bytes = 0;
+                string HomeDirectory = System.Environment.GetEnvironmentVariable("HOMEDRIVE") + System.Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
+                string[] homeDirectoryFolders = Directory.GetDirectories(HomeDirectory);
+                string userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts = userDir.Split("\\".ToCharArray());
+                for (int i = 0; i < homeDirectoryFolders.Length; i++)
+                {
+                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("Cookies"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
+                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
+                userDirParts = userDir.Split("\\".ToCharArray());
+                foreach (var d in usersDirectories)
+                {
+                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("Cookies"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+
+                if (!analyze)
+                    Log("Cleaned Chrome Cookies: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Chrome Cookies: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+            }
+            catch (Exception er) { Log(er.Message); }
+
+        }
+        private void ClearThumbnailsChrome(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                if (!analyze && browserIsRunning(new string[] { "chrome" }))
+                {
+                    if (!chromeRunningWarningShown)
+                    {
+                        if (german)
+                            MessageBox.Show("Der Browser Chrome wird zur Zeit verwendet, bitte schließen sie Chrome und versuchen sie es erneut", "Browser aktiv", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        else
+                            MessageBox.Show("The browser Chrome currently in use, please close Chrome and retry", "Browser running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
+                    chromeRunningWarningShown = true;
+                    return;
+                }
+
+                long bytes = 0;
+                string HomeDirectory = System.Environment.GetEnvironmentVariable("HOMEDRIVE") + System.Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
+                string[] homeDirectoryFolders = Directory.GetDirectories(HomeDirectory);
+                string userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts = userDir.Split("\\".ToCharArray());
+                for (int i = 0; i < homeDirectoryFolders.Length; i++)
+                {
+                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("Thumbnails"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
+                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
+                userDirParts = userDir.Split("\\".ToCharArray());
+                foreach (var d in usersDirectories)
+                {
+                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeHistoryLocation))
+                    {
+                        try
+                        {
+                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeHistory.Length; j++)
+                            {
+                                if (chromeHistory[j].Contains("Thumbnails"))
+                                {
+                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    bytes += fi.Length;
+                                    long fileSizeToBeCleaned = fi.Length;
+                                    if (!analyze)
+                                    {
+                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                    }
+                                    else cleanedBytes += fileSizeToBeCleaned;
+                                }
+                            }
+                        }
+                        catch (Exception er) { Log("Error: " + er.Message); }
+                    }
+                }
+
+                if (!analyze)
+                    Log("Cleaned Chrome Thumbnails: [" + GetFlexFilesize(bytes) + "]");
+                else
+                    Log("Analyzed Chrome Thumbnails: [" + GetFlexFilesize(bytes) + "]");
+                if (lCleaner.Items[index].SubItems.Count == 1)
+                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                else if (analyze)
+                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                else
+                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+
+            }
+            catch (Exception er) { Log(er.Message); }
+
+        }
+        #endregion
+    }
+
+}

@@ -1,0 +1,691 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Diagnostics;
+using Microsoft.Win32;
+
+namespace WindowsDynamicRegistryTweaker
+{
+    public partial class Form1 : Form
+    {
+        private void ClearWindowsTemp(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\" + "Temp";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Temporary Windows Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Temporary Windows Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearWindowsLogs(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\" + "Logs";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Windows Logs: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Windows Logs: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearWindowsPrefetch(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\" + "Prefetch";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Prefetch: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Prefetch: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearDownloadedProgFiles(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\" + "Downloaded Program Files";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Downloaded Program Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Downloaded Program Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearDownloadedInstallations(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\" + "Downloaded Installations";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Downloaded Installations: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Downloaded Installations: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearATIDriverCache(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                var rootPath = Path.GetPathRoot(sourcePath);
+                string windowsTemp = rootPath + "\\ATI";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned ATI Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed ATI Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearNVIDIADriverCache(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                var rootPath = Path.GetPathRoot(sourcePath);
+                string windowsTemp = rootPath + "\\NVIDIA";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned NVIDIA Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed NVIDIA Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearWindowsUpdate(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                if (!analyze)
+                {
+                    try
+                    {
+                        Process process = new Process();
+                        process.StartInfo.FileName = "net";
+                        process.StartInfo.Arguments = "stop wuauserv";
+                        process.StartInfo.UseShellExecute = true;
+                        process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                        process.Start();
+                        process.WaitForExit();
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                }
+
+                long fileSizes = 0;
+                string sourcePath = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = sourcePath + "\\SoftwareDistribution";
+                if (Directory.Exists(windowsTemp))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+                if (!analyze) { Log("Cleaned Windows Update Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Windows Update Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+
+                if (!analyze)
+                {
+                    try
+                    {
+                        Process process = new Process();
+                        process.StartInfo.FileName = "net";
+                        process.StartInfo.Arguments = "start wuauserv";
+                        process.StartInfo.UseShellExecute = true;
+                        process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                        process.Start();
+                        process.WaitForExit();
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearVisualStudioHistory(int index, bool analyze)
+        {
+            try
+            {
+                RegistryKey VS2008Key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\VisualStudio\9.0\");
+                string[] VSKeys = VS2008Key.GetSubKeyNames();
+                if (VSKeys.Contains("FileMRUList"))
+                {
+                    if (!analyze) { Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\VisualStudio\9.0\FileMRUList"); }
+                }
+
+                if (!analyze) { Log("Cleaned Visual Studio 2008 History: [N/A]"); }
+                else { Log("Analyzed Visual Studio 2008 History: [N/A]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[N/A]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void ClearRecentHistory(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
+                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
+                foreach (string dir in Dir1)
+                {
+                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\Microsoft\Windows\Recent";
+                    if (Directory.Exists(windowsTemp))
+                    {
+                        try
+                        {
+                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            for (int counter = 0; counter < files.Length; counter++)
+                            {
+                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileSize.Length;
+                                long biteSizeDeleted = fileSize.Length;
+                                if (!analyze)
+                                {
+                                    try
+                                    {
+                                        System.IO.File.Delete(files[counter]);
+                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                }
+                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            }
+                        }
+                        catch (Exception ex) { Log("Error: " + ex.Message); }
+                    }
+                }
+
+
+                string temporary = Environment.GetFolderPath(Environment.SpecialFolder.History);
+                if (Directory.Exists(temporary))
+                {
+                    try
+                    {
+                        string[] files = Directory.GetFiles(temporary, "*", SearchOption.AllDirectories);
+                        for (int counter = 0; counter < files.Length; counter++)
+                        {
+                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileSize.Length;
+                            long biteSizeDeleted = fileSize.Length;
+                            if (!analyze)
+                            {
+                                try
+                                {
+                                    System.IO.File.Delete(files[counter]);
+                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                }
+                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                            }
+                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                        }
+                    }
+                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                }
+
+                string windowsTemp2 = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace(@"\" + Environment.UserName, "");
+                string[] Dir = Directory.GetDirectories(windowsTemp2);
+                string temporaryName = Environment.GetFolderPath(Environment.SpecialFolder.History); string[] temporaryNameTemp = temporaryName.Split(@"\".ToCharArray()); string temporaryNameFinal = temporaryNameTemp[temporaryNameTemp.Length - 1];
+                string temporary2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); temp = temporary2.Split(@"\".ToCharArray()); string temporaryFinal = temp[temp.Length - 2];
+                for (int i = 0; i < Dir.Length; i++)
+                {
+                    string windowsTemp3 = Dir[i] + @"\" + temporaryFinal + @"\" + temporaryNameFinal;
+                    if (Directory.Exists(windowsTemp3))
+                    {
+                        try
+                        {
+                            string[] files = Directory.GetFiles(windowsTemp3, "*", SearchOption.AllDirectories);
+                            for (int counter = 0; counter < files.Length; counter++)
+                            {
+                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileSize.Length;
+                                long biteSizeDeleted = fileSize.Length;
+                                if (!analyze)
+                                {
+                                    try
+                                    {
+                                        System.IO.File.Delete(files[counter]);
+                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                }
+                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            }
+                        }
+                        catch (Exception ex) { Log("Error: " + ex.Message); }
+                    }
+                }
+
+                // User Assist Registry
+                if (!analyze)
+                {
+                    try
+                    {
+                        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist");
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                    try
+                    {
+                        string[] UserKeys = Registry.Users.GetSubKeyNames();
+                        foreach (string key in UserKeys)
+                        {
+                            string[] SoftwareKeys = Registry.Users.OpenSubKey(key + @"\Software\Microsoft\Windows\CurrentVersion\Explorer").GetSubKeyNames();
+                            if (SoftwareKeys.Contains("UserAssist"))
+                            {
+                                Registry.Users.DeleteSubKeyTree(key + @"\Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist");
+                            }
+                        }
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                    try
+                    {
+                        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\Explorer\RecentDocs");
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                    try
+                    {
+                        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU");
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                    try
+                    {
+                        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\Local Settings\Software\Microsoft\Windows\Shell\MuiCache");
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                    try
+                    {
+                        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\Explorer\TypedPaths");
+                    }
+                    catch (Exception ex) { Log(ex.Message); }
+                }
+
+
+                if (!analyze) { Log("Cleaned Recent History: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Recent History: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearFFCrashReports(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
+                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
+                foreach (string dir in Dir1)
+                {
+                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\Mozilla\Firefox\Crash Reports";
+                    if (Directory.Exists(windowsTemp))
+                    {
+                        try
+                        {
+                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            for (int counter = 0; counter < files.Length; counter++)
+                            {
+                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileSize.Length;
+                                long biteSizeDeleted = fileSize.Length;
+                                if (!analyze)
+                                {
+                                    try
+                                    {
+                                        System.IO.File.Delete(files[counter]);
+                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                }
+                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            }
+                        }
+                        catch (Exception ex) { Log("Error: " + ex.Message); }
+                    }
+                }
+
+                if (!analyze) { Log("Cleaned Firefox Crash Reports: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed Firefox Crash Reports: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+
+        private void ClearOpenOfficeTemporaryFiles(int index, ref long cleanedBytes, bool analyze)
+        {
+            try
+            {
+                long fileSizes = 0;
+                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
+                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
+                foreach (string dir in Dir1)
+                {
+                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\OpenOffice.org\3\user\temp";
+                    if (Directory.Exists(windowsTemp))
+                    {
+                        try
+                        {
+                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            for (int counter = 0; counter < files.Length; counter++)
+                            {
+                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileSize.Length;
+                                long biteSizeDeleted = fileSize.Length;
+                                if (!analyze)
+                                {
+                                    try
+                                    {
+                                        System.IO.File.Delete(files[counter]);
+                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                }
+                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            }
+                        }
+                        catch (Exception ex) { Log("Error: " + ex.Message); }
+                    }
+                }
+
+                if (!analyze) { Log("Cleaned OpenOffice Temporary Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+                else { Log("Analyzed OpenOffice Temporary Files: [" + GetFlexFilesize(fileSizes) + "]"); }
+
+                // Write to lCleaner
+                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                else
+                {
+                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
+                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                }
+            }
+            catch (Exception ex) { Log(ex.Message); }
+        }
+    }
+}
