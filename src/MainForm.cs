@@ -915,5 +915,31 @@ namespace WindowsDynamicRegistryTweaker
             contextOnTop = false;
             ResetButtonImagesAfterBringToFront();
         }
+
+        /// <summary>
+        /// trigger the autorun panel load
+        /// </summary>
+        private void pBigButtonStartup_Click(object sender, EventArgs e)
+        {
+            pAutorun.BringToFront();
+            tweaksOnTop = false;
+            cleanerOnTop = false;
+            autostartOnTop = true;
+            contextOnTop = false;
+            ResetButtonImagesAfterBringToFront();
+        }
+
+        /// <summary>
+        /// trigger the context menu panel load
+        /// </summary>
+        private void pBigButtonContext_Click(object sender, EventArgs e)
+        {
+            pContextMenu.BringToFront();
+            tweaksOnTop = false;
+            cleanerOnTop = false;
+            autostartOnTop = false;
+            contextOnTop = true;
+            ResetButtonImagesAfterBringToFront();
+        }
     }
 }

@@ -224,8 +224,8 @@ namespace WindowsDynamicRegistryTweaker
                     lCleaner.Items.Add("3DMark Vantage Cache").Group = lCleaner.Groups["apps"];
                     lCleaner.Items.Add("Ad-Aware Logs").Group = lCleaner.Groups["apps"];
                     lCleaner.Items.Add("Visual Studio 2008 History").Group = lCleaner.Groups["apps"];
-                    lCleaner.Items.Add("Temporary User Files").Group = lCleaner.Groups["cr"];
-                    lCleaner.Items.Add("History").Group = lCleaner.Groups["cr"];
+                    lCleaner.Items.Add("Temporary Internet Files").Group = lCleaner.Groups["cr"];
+                    lCleaner.Items.Add("Recent History").Group = lCleaner.Groups["cr"];
                     lCleaner.Items.Add("Cookies").Group = lCleaner.Groups["cr"];
                     lCleaner.Items.Add("Thumbnails").Group = lCleaner.Groups["cr"];
                     lCleaner.Items.Add("Temporary Internet Files").Group = lCleaner.Groups["op"];
@@ -234,10 +234,10 @@ namespace WindowsDynamicRegistryTweaker
                     lCleaner.Items.Add("Windows Media Player History").Group = lCleaner.Groups["apps"];
                     lCleaner.Items.Add("Wallpaper History").Group = lCleaner.Groups["win"];
                     lCleaner.Items.Add("Autocomplete").Group = lCleaner.Groups["ie"];
-                    lCleaner.Items.Add("History").Group = lCleaner.Groups["chromium"];
+                    lCleaner.Items.Add("Recent History").Group = lCleaner.Groups["chromium"];
                     lCleaner.Items.Add("Cookies").Group = lCleaner.Groups["chromium"];
                     lCleaner.Items.Add("Thumbnails").Group = lCleaner.Groups["chromium"];
-                    lCleaner.Items.Add("Temporary User Files").Group = lCleaner.Groups["chromium"];
+                    lCleaner.Items.Add("Temporary Internet Files").Group = lCleaner.Groups["chromium"];
                 }
                 else
                 {

@@ -607,12 +607,48 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         String guid = Registry.GetValue(e.Item.Name, null, "-1").ToString();
                         guid = guid.Substring(1, guid.Length - 1);
-                        Registry.SetValue(e.Item.Name, null, guid);
+                        Registry.SetValue(e.Item.Name, "", guid);
                     }
                     else
                     {
                         String guid = Registry.GetValue(e.Item.Name, null, "-1").ToString();
-                        Registry.SetValue(e.Item.Name, null, "-" + guid);
+                        Registry.SetValue(e.Item.Name, "", "-" + guid);
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                Log(exc.Message);
+            }
+        }
+        #endregion
+
+        #region Autorun
+        void lvAutorun_ItemChecked(object sender, ItemCheckedEventArgs e)
+        {
+            try
+            {
+                if (lvAutorunIsLoaded)
+                {
+                    // the item keeps its key; its value is found by the name (SubItems[2]) or the path (SubItems[3]) shown
+                    RegistryKey root = e.Item.Name.StartsWith("HKEY_CURRENT_USER", StringComparison.OrdinalIgnoreCase) ? Registry.CurrentUser : Registry.LocalMachine;
+                    string[] names = root.OpenSubKey(e.Item.Name.Substring(e.Item.Name.IndexOf('\\') + 1)).GetValueNames();
+                    foreach (string name in names)
+                    {
+                        String value = Registry.GetValue(e.Item.Name, name, "-1").ToString();
+                        if (name == e.Item.SubItems[2].Text || value.Contains(e.Item.SubItems[3].Text))
+                        {
+                            if (e.Item.Checked)
+                            {
+                                value = value.Substring(1, value.Length - 1);
+                                Registry.SetValue(e.Item.Name, name, value);
+                            }
+                            else
+                            {
+                                Registry.SetValue(e.Item.Name, name, "-" + value);
+                            }
+                            break;
+                        }
                     }
                 }
             }
@@ -1107,6 +1143,99 @@ namespace WindowsDynamicRegistryTweaker
                 Log(exc.Message);
             }
         }
+
+        void c_SSD_Defrag_CheckedChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                if (SSDPanelLoaded)
+                {
+                    // the disk defragmenter service: 4 disabled, 3 manual (as installed)
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\defragsvc", "Start", c_SSD_Defrag.Checked ? "4" : "3", RegistryValueKind.DWord);
+                }
+            }
+            catch (Exception exc)
+            {
+                Log(exc.Message);
+            }
+        }
+
+        void c_SSD_BootDefrag_CheckedChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                if (SSDPanelLoaded)
+                {
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Dfrg\\BootOptimizeFunction", "Enable", c_SSD_BootDefrag.Checked ? "N" : "Y", RegistryValueKind.String);
+                }
+            }
+            catch (Exception exc)
+            {
+                Log(exc.Message);
+            }
+        }
+
+        void c_SSD_Prefetch_CheckedChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                if (SSDPanelLoaded)
+                {
+                    string prefetch = c_SSD_Prefetch.Checked ? "0" : "3";
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Memory Management\\PrefetchParameters", "EnablePrefetcher", prefetch, RegistryValueKind.DWord);
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Memory Management\\PrefetchParameters", "EnableSuperfetch", prefetch, RegistryValueKind.DWord);
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\SysMain", "Start", c_SSD_Prefetch.Checked ? "4" : "2", RegistryValueKind.DWord);
+                }
+            }
+            catch (Exception exc)
+            {
+                Log(exc.Message);
+            }
+        }
+
+        #region Legacy Bootloader (Windows 8)
+        void b_FixesEnableLBL_Click(object sender, EventArgs e)
+        {
+            SetBootMenuPolicy("legacy");
+        }
+
+        void b_FixesDisableLBL_Click(object sender, EventArgs e)
+        {
+            SetBootMenuPolicy("standard");
+        }
+
+        void SetBootMenuPolicy(string policy)
+        {
+            try
+            {
+                Process process = new Process();
+                process.StartInfo.FileName = "bcdedit.exe";
+                process.StartInfo.Arguments = "/set {default} bootmenupolicy " + policy;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.UseShellExecute = false;
+                process.Start();
+                process.WaitForExit();
+                Log("Bootmenupolicy: " + policy);
+            }
+            catch (Exception exc)
+            {
+                Log(exc.Message);
+                MessageBox.Show(exc.Message);
+            }
+
+            finally
+            {
+                if (!german)
+                {
+                    MessageBox.Show("Done!");
+                }
+                else
+                {
+                    MessageBox.Show("Fertig!");
+                }
+            }
+        }
+        #endregion
 
     }
 }

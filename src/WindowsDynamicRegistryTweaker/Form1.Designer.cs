@@ -1625,5 +1625,175 @@ namespace WindowsDynamicRegistryTweaker {
             this.PerformLayout();
 
         }
+
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing) {
+            if (disposing && (components != null)) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private System.Windows.Forms.ImageList imageList1;
+        private System.Windows.Forms.ImageList iCleaner;
+        private System.Windows.Forms.ContextMenuStrip cMenuLogStrip;
+        private System.Windows.Forms.ToolStripMenuItem cMenuLogStripSaveItem;
+        private System.Windows.Forms.ImageList iAutorun;
+        private System.Windows.Forms.LinkLabel linkLabel3;
+        private System.Windows.Forms.LinkLabel linkLabel4;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.LinkLabel linkLabel5;
+        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label label4;
+        private System.Windows.Forms.PictureBox pictureBox2;
+        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.Label label5;
+        private System.Windows.Forms.PictureBox pBigButtonCleaner;
+        private System.Windows.Forms.PictureBox pBigButtonStartup;
+        private System.Windows.Forms.PictureBox pBigButtonContext;
+        private System.Windows.Forms.TextBox textBoxDescription;
+        private System.Windows.Forms.PictureBox logoPictureBox;
+        private System.Windows.Forms.Label labelCopyright;
+        private System.Windows.Forms.LinkLabel linkURL;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.LinkLabel linkLabel2;
+        private System.Windows.Forms.LinkLabel linkLabel1;
+        private System.Windows.Forms.LinkLabel linkLabel6;
+        private System.Windows.Forms.ColumnHeader cContextName;
+        private System.Windows.Forms.ColumnHeader cContextDescription;
+        private System.Windows.Forms.ColumnHeader cContextPublisher;
+        private System.Windows.Forms.ColumnHeader cContextPath;
+        private System.Windows.Forms.ColumnHeader cAutorunDescription;
+        private System.Windows.Forms.ColumnHeader cAutorunPublisher;
+        private System.Windows.Forms.ColumnHeader cAutorunName;
+        private System.Windows.Forms.ColumnHeader cAutorunPath;
+        private System.Windows.Forms.ColumnHeader columnHeader1;
+        private System.Windows.Forms.SplitContainer splitContainer1;
+        private System.Windows.Forms.TreeView tvTweaks;
+        private System.Windows.Forms.Panel pTweaks;
+        private System.Windows.Forms.Button btnDiscard;
+        private System.Windows.Forms.Button btnSave;
+        private System.Windows.Forms.RichTextBox txtdescription;
+        private System.Windows.Forms.Button btnExit;
+        private System.Windows.Forms.PictureBox pBigButtonTweaks;
+        private System.Windows.Forms.PictureBox pTopTweakMe;
+        private System.Windows.Forms.PictureBox pTopClose;
+        private System.Windows.Forms.PictureBox pTopMinimize;
+        private System.Windows.Forms.Panel pProfiles;
+        private System.Windows.Forms.GroupBox gDefaultProfiles;
+        private System.Windows.Forms.Label lDefaultProfiles3;
+        private System.Windows.Forms.Label lDefaultProfiles2;
+        private System.Windows.Forms.Label lDefaultProfiles1;
+        private System.Windows.Forms.Button btnLoadDefaultProfile;
+        private System.Windows.Forms.GroupBox gProfileFiles;
+        private System.Windows.Forms.Label lblSaveLoad;
+        private System.Windows.Forms.Button btnSaveProfile;
+        private System.Windows.Forms.Button btnLoadProfile;
+        private System.Windows.Forms.Panel pCleaner;
+        private System.Windows.Forms.ColumnHeader columnHeader11;
+        private System.Windows.Forms.Button btnSelectAll;
+        private System.Windows.Forms.Button btnClean;
+        private System.Windows.Forms.Button btnAnalyze;
+        private System.Windows.Forms.Button btnExit2;
+        private System.Windows.Forms.Panel pAbout;
+        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.LinkLabel linkLabel15;
+        private System.Windows.Forms.LinkLabel linkLabel11;
+        private System.Windows.Forms.LinkLabel linkLabel12;
+        private System.Windows.Forms.LinkLabel linkLabel13;
+        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.LinkLabel linkLabel14;
+        private System.Windows.Forms.Label label8;
+        private System.Windows.Forms.TextBox textBox3;
+        private System.Windows.Forms.Label labelVersion;
+        private System.Windows.Forms.Panel pLog;
+        private System.Windows.Forms.GroupBox groupBox8;
+        private System.Windows.Forms.RichTextBox rtbLog;
+        private System.Windows.Forms.ContextMenuStrip cMenuTopStrip;
+        private System.Windows.Forms.ToolStripMenuItem profilesToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem logToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem optionsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem sSDOptimizationToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem fixesToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
+        private System.Windows.Forms.Panel pOptions;
+        private System.Windows.Forms.CheckBox cbUseColours;
+        private System.Windows.Forms.CheckBox cRestorePoint;
+        private System.Windows.Forms.CheckBox cAutoUpdate;
+        private System.Windows.Forms.Panel pAutorun;
+        private System.Windows.Forms.ListView lvAutorun;
+        private System.Windows.Forms.ColumnHeader columnHeader3;
+        private System.Windows.Forms.ColumnHeader columnHeader4;
+        private System.Windows.Forms.ColumnHeader columnHeader5;
+        private System.Windows.Forms.ColumnHeader columnHeader6;
+        private System.Windows.Forms.Panel pContextMenu;
+        private System.Windows.Forms.ListView lvContext;
+        private System.Windows.Forms.ColumnHeader columnHeader7;
+        private System.Windows.Forms.ColumnHeader columnHeader8;
+        private System.Windows.Forms.ColumnHeader columnHeader9;
+        private System.Windows.Forms.ColumnHeader columnHeader10;
+        private System.Windows.Forms.Label label12;
+        private System.Windows.Forms.Label toolStripStatusLabel2;
+        private System.Windows.Forms.LinkLabel toolStripStatusLabel3;
+        private System.Windows.Forms.LinkLabel toolStripStatusLabel5;
+        private System.Windows.Forms.LinkLabel toolStripStatusLabel4;
+        private System.Windows.Forms.Panel pFixes;
+        private System.Windows.Forms.TabControl tabFixes;
+        private System.Windows.Forms.TabPage tabPage1;
+        private System.Windows.Forms.GroupBox g_Fix_Burning;
+        private System.Windows.Forms.Button b_Fix_Burning;
+        private System.Windows.Forms.Label lFixesBurning;
+        private System.Windows.Forms.GroupBox g_Fix_Hibernation;
+        private System.Windows.Forms.Button b_Fix_HibernationOff;
+        private System.Windows.Forms.Button b_Fix_HibernationOn;
+        private System.Windows.Forms.Label lFixesHibernation;
+        private System.Windows.Forms.GroupBox g_Fix_Superfetch;
+        private System.Windows.Forms.Button b_Fix_Superfetch;
+        private System.Windows.Forms.Label lFixesSuperfetch;
+        private System.Windows.Forms.GroupBox g_Fix_Prefetch;
+        private System.Windows.Forms.Button b_Fix_Prefetch;
+        private System.Windows.Forms.Label lFixesPrefetch;
+        private System.Windows.Forms.GroupBox g_Fix_BootDefrag;
+        private System.Windows.Forms.Button b_Fix_BootDefrag;
+        private System.Windows.Forms.Label lFixBootdefrag;
+        private System.Windows.Forms.GroupBox g_Fix_ScanSysFiles;
+        private System.Windows.Forms.Button b_Fix_ScanSysFiles;
+        private System.Windows.Forms.Label lFixSysfiles;
+        private System.Windows.Forms.TabPage tabPage2;
+        private System.Windows.Forms.GroupBox g_FixesLegacyBL;
+        private System.Windows.Forms.Button b_FixesDisableLBL;
+        private System.Windows.Forms.Button b_FixesEnableLBL;
+        private System.Windows.Forms.Label l_FixesLegacyBL;
+        private System.Windows.Forms.GroupBox g_fixesTaskmanager;
+        private System.Windows.Forms.Button b_Fix_Taskman;
+        private System.Windows.Forms.Label lFixesTaskmanager;
+        private System.Windows.Forms.GroupBox g_fixes_AHCI;
+        private System.Windows.Forms.Button b_Fix_AHCI;
+        private System.Windows.Forms.Label lFixesAHCI;
+        private System.Windows.Forms.Panel pSSD;
+        private System.Windows.Forms.TabControl tabControl1;
+        private System.Windows.Forms.TabPage tabPage3;
+        private System.Windows.Forms.GroupBox groupBox3;
+        private System.Windows.Forms.CheckBox c_SSD_Prefetch;
+        private System.Windows.Forms.Label lSSDPrefetch;
+        private System.Windows.Forms.GroupBox g_FixesBootDefrag;
+        private System.Windows.Forms.CheckBox c_SSD_BootDefrag;
+        private System.Windows.Forms.Label lSSDBootdefrag;
+        private System.Windows.Forms.GroupBox g_FixesDefrag;
+        private System.Windows.Forms.CheckBox c_SSD_Defrag;
+        private System.Windows.Forms.Label lSSDDefragmentation;
+        private System.Windows.Forms.GroupBox g_FixesTrim;
+        private System.Windows.Forms.CheckBox c_SSD_Trim;
+        private System.Windows.Forms.Label lSSDtrim;
+        private System.Windows.Forms.PictureBox pictureBox3;
     }
 }

@@ -394,6 +394,7 @@ namespace WindowsDynamicRegistryTweaker
                     if (overrideOSID == 1)
                     {
                         OSid = 1;
+                        isXP = true;
 
                         bool isVistaR2 = false;
                         LoadTreeView(1, false, null, ref isVistaR2);
@@ -482,6 +483,7 @@ namespace WindowsDynamicRegistryTweaker
                     if ((servicepackmajor == 5 && servicepackminor == 1) || overrideOSID == 1)
                     {
                         OSid = 1;
+                        isXP = true;
 
                         bool isVistaR2 = false;
                         LoadTreeView(1, false, null, ref isVistaR2);
