@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -10,7 +11,7 @@ public class StartTests
     [Fact]
     public void StartWithWindows7FillsEveryPanel()
     {
-        string program = Path.Combine(Path.GetTempPath(), "starter.exe");
+        string program = Path.Combine(Environment.GetEnvironmentVariable("STUB_ROOT"), "starter.exe");
         File.WriteAllText(program, "MZ");
         Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "Starter", "\"" + program + "\" /tray");
         Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\*\shellex\ContextMenuHandlers\Packer", "", "{0A0A0A0A-1111-2222-3333-444444444444}");
@@ -50,7 +51,7 @@ public class StartTests
     public void LogSaveWritesTheLogToTheChosenFile()
     {
         Form1 form = Window.Start(3);
-        string file = Path.Combine(Path.GetTempPath(), "tweakme-test.log");
+        string file = Path.Combine(Environment.GetEnvironmentVariable("STUB_ROOT"), "tweakme-test.log");
         File.Delete(file);
         ContextMenuStrip menu = Window.Get<ContextMenuStrip>(form, "cMenuLogStrip");
         string said = Window.Answer(() => typeof(ToolStrip).GetMethod("OnItemClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

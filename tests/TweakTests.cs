@@ -92,7 +92,7 @@ public class TweakTests
     public void ProfilesSaveLoadAndDefaults()
     {
         Form1 form = Window.Start(3);
-        string file = Path.Combine(Path.GetTempPath(), "test.TweakMe");
+        string file = Path.Combine(Environment.GetEnvironmentVariable("STUB_ROOT"), "test.TweakMe");
         File.Delete(file);
         Tweak(form, "Disable Aero Peek").Checked = true;
         Window.Answer(() => Window.Click(Window.Get<Button>(form, "btnSaveProfile")), DialogResult.OK, file);
