@@ -41,7 +41,7 @@ public class StartTests
             new[] { "optionsToolStripMenuItem", "pOptions" }, new[] { "aboutToolStripMenuItem", "pAbout" },
             new[] { "pBigButtonStartup", "pAutorun" }, new[] { "pBigButtonContext", "pContextMenu" } })
         {
-            Window.Click(typeof(Form1).GetField(pair[0], System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form));
+            Window.Click(Window.Get<object>(form, pair[0]));
             Assert.Equal(0, form.Controls.GetChildIndex(Window.Get<Panel>(form, pair[1])));
         }
         form.Close();
