@@ -16,6 +16,12 @@ namespace WindowsDynamicRegistryTweaker
 
         private void Cleaner()
         {
+            // the cleaner thread hands the work on the controls to the window's thread and waits for it
+            if (InvokeRequired)
+            {
+                Invoke(new MethodInvoker(Cleaner));
+                return;
+            }
             long numberOfBytes = 0;
             if (analyze == true)
             {
