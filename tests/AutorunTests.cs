@@ -12,6 +12,7 @@ public class AutorunTests
     const string Run = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
     const string Wow = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Run";
     const string UserOnce = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnce";
+    const string UserRun = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Run";
 
     static ListViewItem Entry(Form1 form, string name)
     {
@@ -26,6 +27,8 @@ public class AutorunTests
         Registry.SetValue(Run, "Tray", "\"" + program + "\" -silent");
         Registry.SetValue(Wow, "Updater", @"C:\Program Files\Vendor\missing.exe /check");
         Registry.SetValue(UserOnce, "Setup", "-" + program);
+        Registry.SetValue(UserRun, "Sync", program);
+        Registry.SetValue(UserRun, "Helper", "\"" + program + "\" /helper");
 
         Form1 form = Window.Start(3);
         ListViewItem tray = Entry(form, "Tray");
@@ -42,9 +45,12 @@ public class AutorunTests
         tray.Checked = false;
         missing.Checked = false;
         setup.Checked = true;
+        Entry(form, "Sync").Checked = false;
         Assert.Equal("-\"" + program + "\" -silent", Registry.GetValue(Run, "Tray", null));
         Assert.Equal(@"-C:\Program Files\Vendor\missing.exe /check", Registry.GetValue(Wow, "Updater", null));
         Assert.Equal(program, Registry.GetValue(UserOnce, "Setup", null));
+        Assert.Equal("\"" + program + "\" /helper", Registry.GetValue(UserRun, "Helper", null));
+        Assert.Equal("-" + program, Registry.GetValue(UserRun, "Sync", null));
         form.Close();
 
         Form1 again = Window.Start(3);

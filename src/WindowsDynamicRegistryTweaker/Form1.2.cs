@@ -630,13 +630,14 @@ namespace WindowsDynamicRegistryTweaker
             {
                 if (lvAutorunIsLoaded)
                 {
-                    // the item keeps its key; its value is found by the name (SubItems[2]) or the path (SubItems[3]) shown
+                    // the item keeps its key; its value is found by the name (SubItems[2]) shown, or else by the path (SubItems[3]) shown
                     RegistryKey root = e.Item.Name.StartsWith("HKEY_CURRENT_USER", StringComparison.OrdinalIgnoreCase) ? Registry.CurrentUser : Registry.LocalMachine;
                     string[] names = root.OpenSubKey(e.Item.Name.Substring(e.Item.Name.IndexOf('\\') + 1)).GetValueNames();
+                    bool named = Array.IndexOf(names, e.Item.SubItems[2].Text) >= 0;
                     foreach (string name in names)
                     {
                         String value = Registry.GetValue(e.Item.Name, name, "-1").ToString();
-                        if (name == e.Item.SubItems[2].Text || value.Contains(e.Item.SubItems[3].Text))
+                        if (named ? name == e.Item.SubItems[2].Text : value.Contains(e.Item.SubItems[3].Text))
                         {
                             if (e.Item.Checked)
                             {
