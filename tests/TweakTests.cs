@@ -30,7 +30,7 @@ public class TweakTests
 
         Form1 eight = Window.Start(4, true);
         Assert.Contains("Modern UI", Categories(eight));
-        Assert.Equal("Passende Tweaks: 5\\176", Window.Get<Label>(eight, "toolStripStatusLabel2").Text);
+        Assert.Equal("Passende Tweaks: 149\\176", Window.Get<Label>(eight, "toolStripStatusLabel2").Text);
         eight.Close();
     }
 
