@@ -16,21 +16,16 @@ namespace WindowsDynamicRegistryTweaker
 
         private void Cleaner()
         {
-            // the cleaner thread hands the work on the controls to the window's thread and waits for it
-            if (InvokeRequired)
-            {
-                Invoke(new MethodInvoker(Cleaner));
-                return;
-            }
+            // the cleaner thread scans and deletes; it hands each change of the controls to the window's thread
             long numberOfBytes = 0;
             if (analyze == true)
             {
-                lCleanSpace.Text = null;
+                Invoke(new MethodInvoker(delegate { lCleanSpace.Text = null; }));
             }
-            pbCleaner.Maximum = lCleaner.Items.Count;
+            Invoke(new MethodInvoker(delegate { pbCleaner.Maximum = lCleaner.Items.Count; }));
             for (int i = 0; i < lCleaner.Items.Count; i++)
             {
-                pbCleaner.Value += 1;
+                Invoke(new MethodInvoker(delegate { pbCleaner.Value += 1; }));
  
                 if (lCleaner.Items[i].Checked)
                 {
@@ -260,31 +255,31 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         ClearIEAutoComplete(i, analyze);
                     }
-                    lCleaner.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
+                    Invoke(new MethodInvoker(delegate { lCleaner.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent); }));
                 }
             }
-            pbCleaner.Value = 0;
+            Invoke(new MethodInvoker(delegate { pbCleaner.Value = 0; }));
             if (analyze == true)
             {
                 string flexFileSize = GetFlexFilesize(numberOfBytes);
                 if (german == true)
                 {
-                    lCleanSpace.Text = "Müll: " + flexFileSize;
+                    Invoke(new MethodInvoker(delegate { lCleanSpace.Text = "Müll: " + flexFileSize; }));
                 }
                 else
                 {
-                    lCleanSpace.Text = "Garbage: " + flexFileSize;
+                    Invoke(new MethodInvoker(delegate { lCleanSpace.Text = "Garbage: " + flexFileSize; }));
                 }
             }
             else
             {
                 if (german == true)
                 {
-                    lCleanedSpace.Text = "Gelöscht: " + GetFlexFilesize(numberOfBytes);
+                    Invoke(new MethodInvoker(delegate { lCleanedSpace.Text = "Gelöscht: " + GetFlexFilesize(numberOfBytes); }));
                 }
                 else
                 {
-                    lCleanedSpace.Text = "Cleaned: " + GetFlexFilesize(numberOfBytes);
+                    Invoke(new MethodInvoker(delegate { lCleanedSpace.Text = "Cleaned: " + GetFlexFilesize(numberOfBytes); }));
                 }
             }
         }

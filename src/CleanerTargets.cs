@@ -120,11 +120,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed " + itemName + ": [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }

@@ -90,13 +90,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Analyzed Safari Temporary Internet Files: [" + GetFlexFilesize(cleanedSize) + "]");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
 
             }
@@ -196,13 +196,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Analyzed Opera Temporary Internet Files: [" + GetFlexFilesize(cleanedSize) + "]");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
 
             }
@@ -271,13 +271,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Cleaned Open/Save File Dialog History");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[N/A]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
             catch (Exception e2)
@@ -309,13 +309,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Cleaned Registry Editor History");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[N/A]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
             catch (Exception e2)
@@ -347,13 +347,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Cleaned Windows Media Player History");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[N/A]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
             catch (Exception e2)
@@ -385,13 +385,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Cleaned Wallpaper History");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[N/A]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
             catch (Exception e2)
@@ -442,13 +442,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Cleaned Internet Explorer Auto Complete");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[N/A]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [N/A]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
             catch (Exception e2)
@@ -536,13 +536,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Analyzed Chromium Temporary Internet Files: [" + GetFlexFilesize(cleanedSize) + "]");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
 
             }
@@ -684,13 +684,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Analyzed Chromium History: [" + GetFlexFilesize(cleanedSize) + "]");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
             }
             catch (Exception e2)
@@ -831,13 +831,13 @@ namespace WindowsDynamicRegistryTweaker
                     Log("Analyzed Chromium Cookies: [" + GetFlexFilesize(cleanedSize) + "]");
 
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 else
                 {
                     if (analyze)
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                     else
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
             }
             catch (Exception e2)

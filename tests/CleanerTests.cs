@@ -88,6 +88,33 @@ public class CleanerTests
     }
 
     [Fact]
+    public void WindowStaysFreeWhileTheCleanerWorks()
+    {
+        string bin = Path.Combine(Environment.GetEnvironmentVariable("STUB_ROOT"), "slow");
+        Directory.CreateDirectory(bin);
+        File.WriteAllText(bin + "/net", "#!/bin/sh\ntouch " + bin + "/started\nfor i in $(seq 50); do [ -e " + bin + "/go ] && exit 0; sleep 0.1; done\ntouch " + bin + "/timeout\n");
+        Process.Start("chmod", "+x " + bin + "/net").WaitForExit();
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            Form1 form = Window.Start(3);
+            ListView list = Window.Get<ListView>(form, "lCleaner");
+            CheckOnly(list, Item(list, "win", "Windows Update Cache"));
+            Window.Click(Window.Get<Button>(form, "btnClean"));
+            while (!File.Exists(bin + "/started")) Application.DoEvents();
+            File.WriteAllText(bin + "/go", "");
+            while (Window.Get<Thread>(form, "thr").IsAlive) Application.DoEvents();
+            Assert.False(File.Exists(bin + "/timeout"));
+            form.Close();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
+    [Fact]
     public void SelectAllChecksAllThenNone()
     {
         Form1 form = Window.Start(3);

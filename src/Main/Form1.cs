@@ -134,15 +134,15 @@ namespace WindowsDynamicRegistryTweaker
                 }
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(ret) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(ret) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(ret) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(ret) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(ret) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(ret) + "]"; }));
                 }
             }
             catch (Exception ex)

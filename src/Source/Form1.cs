@@ -72,15 +72,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -143,15 +143,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -221,15 +221,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -329,15 +329,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -429,15 +429,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -540,15 +540,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -662,15 +662,15 @@ namespace WindowsDynamicRegistryTweaker
                     if (lCleaner.Items[index].SubItems.Count == 1)
                     {
                         // size column is empty
-                        lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                     }
                     else if (analyze)
                     {
-                        lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                     }
                     else
                     {
-                        lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                        Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                     }
                 }
             }
@@ -779,15 +779,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -919,15 +919,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)
@@ -1026,15 +1026,15 @@ namespace WindowsDynamicRegistryTweaker
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
                     // size column is empty
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(folderBytes) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
                 else
                 {
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(folderBytes) + "]"; }));
                 }
             }
             catch (Exception exc)

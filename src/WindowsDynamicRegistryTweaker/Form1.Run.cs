@@ -152,6 +152,8 @@ namespace WindowsDynamicRegistryTweaker
 
         void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // the cleaner thread hands its changes to the window's thread: let it finish before the window goes
+            while (thr != null && thr.IsAlive) Application.DoEvents();
             SaveSettings();
             SaveCleanerSettings();
         }

@@ -44,11 +44,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Temporary Windows Files: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -89,11 +89,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Windows Logs: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -134,11 +134,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Prefetch: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -179,11 +179,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Downloaded Program Files: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -224,11 +224,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Downloaded Installations: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -270,11 +270,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed ATI Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -316,11 +316,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed NVIDIA Driver Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -376,11 +376,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Windows Update Cache: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
 
                 if (!analyze)
@@ -416,11 +416,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Visual Studio 2008 History: [N/A]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[N/A]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[N/A]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[N/A]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; })); }
                 }
             }
             catch (Exception)
@@ -574,11 +574,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Recent History: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -626,11 +626,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed Firefox Crash Reports: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }
@@ -678,11 +678,11 @@ namespace WindowsDynamicRegistryTweaker
                 else { Log("Analyzed OpenOffice Temporary Files: [" + GetFlexFilesize(fileSizes) + "]"); }
 
                 // Write to lCleaner
-                if (lCleaner.Items[index].SubItems.Count == 1) { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); }
+                if (lCleaner.Items[index].SubItems.Count == 1) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(fileSizes) + "]"); })); }
                 else
                 {
-                    if (analyze) { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; }
-                    else { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; }
+                    if (analyze) { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(fileSizes) + "]"; })); }
+                    else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(fileSizes) + "]"; })); }
                 }
             }
             catch (Exception ex) { Log(ex.Message); }

@@ -51,11 +51,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Antivir Logs: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -96,11 +96,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Antivir Reports: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -142,11 +142,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Antivir Temporary Files: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -188,11 +188,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed DVDShrink Analysis Results: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -234,11 +234,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed 3DMark Vantage Cache: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -280,11 +280,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed AdAware Logs: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
                  
 
             }
@@ -343,11 +343,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Chrome Temporary Internet Files: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
                 
 
             }
@@ -442,11 +442,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Chrome History: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
 
             }
@@ -539,11 +539,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Chrome Cookies: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
             }
             catch (Exception er) { Log(er.Message); }
@@ -635,11 +635,11 @@ namespace WindowsDynamicRegistryTweaker
                 else
                     Log("Analyzed Chrome Thumbnails: [" + GetFlexFilesize(bytes) + "]");
                 if (lCleaner.Items[index].SubItems.Count == 1)
-                    lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]");
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(bytes) + "]"); }));
                 else if (analyze)
-                    lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(bytes) + "]"; }));
                 else
-                    lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]";
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(bytes) + "]"; }));
 
             }
             catch (Exception er) { Log(er.Message); }
