@@ -639,7 +639,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     string adminFilesPath = appPath + "\\" + localAppData1Split[localAppData1Split.Length - 2] + "\\" + localAppData1Split[localAppData1Split.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(adminFilesPath) && Array.IndexOf(users, appPath) < 0)
                     {
                         try
                         {
@@ -786,7 +786,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     string adminFilesPath = appPath + "\\" + localAppData1Split[localAppData1Split.Length - 2] + "\\" + localAppData1Split[localAppData1Split.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(adminFilesPath) && Array.IndexOf(users, appPath) < 0)
                     {
                         try
                         {

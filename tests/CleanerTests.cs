@@ -61,7 +61,7 @@ public class CleanerTests
     public void AnalyzeMeasuresAndCleanDeletesTheCheckedItems()
     {
         string local = Environment.GetEnvironmentVariable("LOCALAPPDATA");
-        foreach (string folder in new[] { local + "/Temp", local + "/Google", Environment.GetEnvironmentVariable("windir") + "/Temp" })
+        foreach (string folder in new[] { local + "/Temp", local + "/Google", local + "/Chromium", Environment.GetEnvironmentVariable("windir") + "/Temp" })
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
         string windowsTemp = Put(Environment.GetEnvironmentVariable("windir") + "/Temp", 100);
         string userTemp = Put(local + "/Temp/sub", 200);
@@ -84,6 +84,15 @@ public class CleanerTests
         Assert.False(File.Exists(userTemp) || File.Exists(terminal) || File.Exists(chrome));
         string[] saved = File.ReadAllLines(Path.Combine(Application.StartupPath, "TweakMe!-Cleaner.settings"));
         Assert.Contains(list.Items.IndexOf(Item(list, "win", "Temporary Windows Files")) + ":0", saved);
+
+        // each profile counted once, though both the home path and the AppData path lead to the users folder
+        foreach (string browser in new[] { "/Google/Chrome", "/Chromium" })
+            foreach (string name in new[] { "History", "Cookies", "Thumbnails" })
+                Put(local + browser + "/User Data/Default/" + name, 100);
+        CheckOnly(list, list.Items.Cast<ListViewItem>().Where(i => (i.Group.Tag.ToString() == "cr" || i.Group.Tag.ToString() == "chromium") && i.Text != "Temporary Internet Files").ToArray());
+        Run(form, "btnAnalyze");
+        Assert.Equal("[200 B]", Item(list, "chromium", "Recent History").SubItems[1].Text);
+        Assert.Equal("Garbage: 800 B", Window.Get<Label>(form, "lCleanSpace").Text);
         form.Close();
     }
 

@@ -87,7 +87,7 @@ namespace WindowsDynamicRegistryTweaker
                 foreach (String user in users2)
                 {
                     string dir2 = user + "\\" + parts[parts.Length - 2] + "\\" + parts[parts.Length - 1] + "\\Chromium\\User Data\\Default";
-                    if (Directory.Exists(dir2))
+                    if (Directory.Exists(dir2) && Array.IndexOf(users, user) < 0)
                     {
                         try
                         {

@@ -412,7 +412,7 @@ namespace WindowsDynamicRegistryTweaker
                 foreach (var d in usersDirectories)
                 {
                     string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
@@ -509,7 +509,7 @@ namespace WindowsDynamicRegistryTweaker
                 foreach (var d in usersDirectories)
                 {
                     string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
@@ -605,7 +605,7 @@ namespace WindowsDynamicRegistryTweaker
                 foreach (var d in usersDirectories)
                 {
                     string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
