@@ -37,7 +37,10 @@ public class TweakTests
     [Fact]
     public void TreeShowsDescriptionsAndKeepsTheRulesOfChecking()
     {
+        Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control", "WaitToKillServiceTimeout", "20000");
+        Registry.SetValue(@"HKEY_USERS\.DEFAULT\Control Panel\Desktop", "WaitToKillAppTimeout", "2000");
         Form1 form = Window.Start(3);
+        Assert.False(Tweak(form, "Speed up the shutdown").Checked);
         TreeView tree = Window.Get<TreeView>(form, "tvTweaks");
         tree.SelectedNode = Tweak(form, "83");
         Assert.Contains("Show hidden files and folders", Window.Get<RichTextBox>(form, "txtdescription").Text);

@@ -97,7 +97,7 @@ namespace WindowsDynamicRegistryTweaker
 
 
                                         }
-                                        if (o != null && o.ToString() == tweakline[6 + 5 * k])
+                                        if (checkedTheTweak && o != null && (o.ToString() == "System.Byte[]" || o.ToString() == tweakline[6 + 5 * k]))
                                         {
                                             checkedTheTweak = true;
                                         }
@@ -432,7 +432,7 @@ namespace WindowsDynamicRegistryTweaker
 
 
                                         }
-                                        if (o != null && o.ToString() == tweakline[6 + 5 * k])
+                                        if (checkedTheTweak && o != null && (o.ToString() == "System.Byte[]" || o.ToString() == tweakline[6 + 5 * k]))
                                         {
                                             checkedTheTweak = true;
                                         }
