@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using WindowsDynamicRegistryTweaker;
@@ -25,6 +26,9 @@ public class FixesTests
         Assert.Equal("Y", Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Dfrg\BootOptimizeFunction", "Enable", null));
         Press(form, "b_Fix_Burning");
         Assert.Equal(3, Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\ImapiService", "Start", null));
+        Window.Answer(() => typeof(Form1).GetMethod("b_Fix_Autoplay_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }), DialogResult.OK);
+        Assert.Equal(145, Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", "NoDriveTypeAutoRun", null));
+        Assert.Equal(2, Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\ShellHWDetection", "Start", null));
         Press(form, "b_Fix_Taskman");
         Assert.Equal(0, Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Policies\System", "DisableTaskMgr", null));
         Press(form, "b_Fix_HibernationOff");

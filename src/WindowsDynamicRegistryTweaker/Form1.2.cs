@@ -1005,12 +1005,12 @@ namespace WindowsDynamicRegistryTweaker
         {
             try
             {
-                Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Policies\\Explorer", "NoCDBurning", "0", RegistryValueKind.DWord);
+                Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Policies\\Explorer", "NoDriveTypeAutoRun", "145", RegistryValueKind.DWord);
 
                 //required in xp
                 if (isXP)
                 {
-                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\ImapiService", "Start", "3", RegistryValueKind.DWord);
+                    Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\ShellHWDetection", "Start", "2", RegistryValueKind.DWord);
                 }
             }
             catch (Exception exc)
