@@ -8,7 +8,6 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Security.AccessControl;
-using Environment = System.Environment;
 
 namespace WindowsDynamicRegistryTweaker
 {

@@ -1,4 +1,4 @@
-#region Using Directnives
+#region Using Directives
 
 using System;
 using System.IO;

@@ -11,8 +11,6 @@ using System.Security.Principal;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using System.Timers;
-using System.Collections;
 
 namespace WindowsDynamicRegistryTweaker
 {
@@ -61,7 +59,7 @@ namespace WindowsDynamicRegistryTweaker
                                 {
                                     DLLPath = Registry.GetValue("HKEY_CLASSES_ROOT\\CLSID\\" + GUID + "\\InProcServer32", "", "-1").ToString();
                                 }
-                                catch (Exception exc)
+                                catch (Exception)
                                 {
                                 }
 
@@ -225,7 +223,7 @@ namespace WindowsDynamicRegistryTweaker
                                 {
                                     DLLPath = Registry.GetValue("HKEY_CLASSES_ROOT\\CLSID\\" + GUID + "\\InProcServer32", null, "-1").ToString();
                                 }
-                                catch (Exception exc)
+                                catch (Exception)
                                 {
                                 }
 
@@ -360,7 +358,7 @@ namespace WindowsDynamicRegistryTweaker
                                 {
                                     DLLPath = Registry.GetValue("HKEY_CLASSES_ROOT\\CLSID\\" + GUID + "\\InProcServer32", null, "-1").ToString();
                                 }
-                                catch (Exception exc)
+                                catch (Exception)
                                 {
                                 }
 
@@ -495,7 +493,7 @@ namespace WindowsDynamicRegistryTweaker
                                 {
                                     DLLPath = Registry.GetValue("HKEY_CLASSES_ROOT\\CLSID\\" + GUID + "\\InProcServer32", "", "-1").ToString();
                                 }
-                                catch (Exception exc)
+                                catch (Exception)
                                 {
                                 }
 

@@ -143,7 +143,7 @@ namespace WindowsDynamicRegistryTweaker
                                     linknode.Name = j.ToString(CultureInfo.InvariantCulture);
 
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
 
                                 }
@@ -244,7 +244,7 @@ namespace WindowsDynamicRegistryTweaker
                                         }
 
                                     }
-                                    catch (Exception ex)
+                                    catch (Exception)
                                     {
 
                                     }
@@ -478,7 +478,7 @@ namespace WindowsDynamicRegistryTweaker
                                     linknode.Name = j.ToString(CultureInfo.InvariantCulture);
 
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
 
                                 }
@@ -580,7 +580,7 @@ namespace WindowsDynamicRegistryTweaker
                                         }
 
                                     }
-                                    catch (Exception ex)
+                                    catch (Exception)
                                     {
 
                                     }
@@ -833,7 +833,7 @@ namespace WindowsDynamicRegistryTweaker
 
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
