@@ -74,11 +74,11 @@ namespace WindowsDynamicRegistryTweaker
         /// </summary>
         private static string[] UserFolders(Environment.SpecialFolder appData, string subPath)
         {
-            string localAPPDATA = Environment.GetFolderPath(appData);
-            string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
-            string[] temp = localAPPDATA.Split(@"\".ToCharArray());
-            return System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly)
-                .Select(dir => dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\" + subPath).ToArray();
+            string appDataPath = Environment.GetFolderPath(appData);
+            string usersFolder = appDataPath.Split(@"\".ToCharArray())[0] + "\\" + appDataPath.Split(@"\".ToCharArray())[1];
+            string[] appDataParts = appDataPath.Split(@"\".ToCharArray());
+            return System.IO.Directory.GetDirectories(usersFolder, "*", System.IO.SearchOption.TopDirectoryOnly)
+                .Select(dir => dir + "\\" + appDataParts[appDataParts.Length - 2] + @"\" + appDataParts[appDataParts.Length - 1] + @"\" + subPath).ToArray();
         }
 
         /// <summary>
@@ -89,28 +89,28 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                foreach (string windowsTemp in folders)
+                foreach (string folder in folders)
                 {
-                    if (Directory.Exists(windowsTemp))
+                    if (Directory.Exists(folder))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
-                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                                fileSizes += fileSize.Length;
-                                long biteSizeDeleted = fileSize.Length;
+                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileInfo.Length;
+                                long byteSizeDeleted = fileInfo.Length;
                                 if (!analyze)
                                 {
                                     try
                                     {
                                         System.IO.File.Delete(files[counter]);
-                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                        cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
                                     catch (Exception ex) { Log("Error: " + ex.Message); }
                                 }
-                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                                else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
                         }
                         catch (Exception ex) { Log("Error: " + ex.Message); }

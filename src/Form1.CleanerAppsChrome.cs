@@ -207,20 +207,20 @@ namespace WindowsDynamicRegistryTweaker
                 string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
                 string partitionRoot = Path.GetPathRoot(windowsPartition);
 
-                string DVDShrinkAnalysisResultsLocation = partitionRoot + "\\ProgramData\\Futuremark\\3DMark Vantage";
-                if (Directory.Exists(DVDShrinkAnalysisResultsLocation))
+                string vantageCacheLocation = partitionRoot + "\\ProgramData\\Futuremark\\3DMark Vantage";
+                if (Directory.Exists(vantageCacheLocation))
                 {
                     try
                     {
-                        string[] DVDShrinkAnalysisResultsFiles = Directory.GetFiles(DVDShrinkAnalysisResultsLocation, "*", SearchOption.AllDirectories);
-                        for (int i = 0; i < DVDShrinkAnalysisResultsFiles.Length; i++)
+                        string[] vantageCacheFiles = Directory.GetFiles(vantageCacheLocation, "*", SearchOption.AllDirectories);
+                        for (int i = 0; i < vantageCacheFiles.Length; i++)
                         {
-                            FileInfo fi = new FileInfo(DVDShrinkAnalysisResultsFiles[i]);
+                            FileInfo fi = new FileInfo(vantageCacheFiles[i]);
                             bytes += fi.Length;
                             long fileSizeToBeCleaned = fi.Length;
                             if (!analyze)
                             {
-                                try { File.Delete(DVDShrinkAnalysisResultsFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
+                                try { File.Delete(vantageCacheFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
                                 catch (Exception er) { Log("Error: " + er.Message); }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
@@ -377,24 +377,24 @@ namespace WindowsDynamicRegistryTweaker
                 string[] userDirParts = userDir.Split("\\".ToCharArray());
                 for (int i = 0; i < homeDirectoryFolders.Length; i++)
                 {
-                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    string chromeProfileLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation))
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("History") ||
-                                     chromeHistory[j].Contains("Thumbnails") ||
-                                     chromeHistory[j].Contains("Visited Links"))
+                                if (chromeProfileFiles[j].Contains("History") ||
+                                     chromeProfileFiles[j].Contains("Thumbnails") ||
+                                     chromeProfileFiles[j].Contains("Visited Links"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
@@ -404,28 +404,25 @@ namespace WindowsDynamicRegistryTweaker
                         catch (Exception er) { Log("Error: " + er.Message); }
                     }
                 }
-                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
-                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
-                userDirParts = userDir.Split("\\".ToCharArray());
+                string[] usersDirectories = Directory.GetDirectories(userDirParts[0] + "\\" + userDirParts[1], "*", SearchOption.TopDirectoryOnly);
                 foreach (var d in usersDirectories)
                 {
-                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
+                    string chromeProfileLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("History"))
+                                if (chromeProfileFiles[j].Contains("History"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
@@ -476,22 +473,22 @@ namespace WindowsDynamicRegistryTweaker
                 string[] userDirParts = userDir.Split("\\".ToCharArray());
                 for (int i = 0; i < homeDirectoryFolders.Length; i++)
                 {
-                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    string chromeProfileLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation))
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("Cookies"))
+                                if (chromeProfileFiles[j].Contains("Cookies"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
@@ -501,28 +498,25 @@ namespace WindowsDynamicRegistryTweaker
                         catch (Exception er) { Log("Error: " + er.Message); }
                     }
                 }
-                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
-                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
-                userDirParts = userDir.Split("\\".ToCharArray());
+                string[] usersDirectories = Directory.GetDirectories(userDirParts[0] + "\\" + userDirParts[1], "*", SearchOption.TopDirectoryOnly);
                 foreach (var d in usersDirectories)
                 {
-                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
+                    string chromeProfileLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("Cookies"))
+                                if (chromeProfileFiles[j].Contains("Cookies"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
@@ -572,22 +566,22 @@ namespace WindowsDynamicRegistryTweaker
                 string[] userDirParts = userDir.Split("\\".ToCharArray());
                 for (int i = 0; i < homeDirectoryFolders.Length; i++)
                 {
-                    string chromeHistoryLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation))
+                    string chromeProfileLocation = homeDirectoryFolders[i] + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation))
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("Thumbnails"))
+                                if (chromeProfileFiles[j].Contains("Thumbnails"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
@@ -597,28 +591,25 @@ namespace WindowsDynamicRegistryTweaker
                         catch (Exception er) { Log("Error: " + er.Message); }
                     }
                 }
-                userDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-                string[] userDirParts2 = userDir.Split("\\".ToCharArray()); ;
-                string[] usersDirectories = Directory.GetDirectories(userDirParts2[0] + "\\" + userDirParts2[1], "*", SearchOption.TopDirectoryOnly);
-                userDirParts = userDir.Split("\\".ToCharArray());
+                string[] usersDirectories = Directory.GetDirectories(userDirParts[0] + "\\" + userDirParts[1], "*", SearchOption.TopDirectoryOnly);
                 foreach (var d in usersDirectories)
                 {
-                    string chromeHistoryLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
-                    if (Directory.Exists(chromeHistoryLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
+                    string chromeProfileLocation = d + "\\" + userDirParts[userDirParts.Length - 2] + "\\" + userDirParts[userDirParts.Length - 1] + "\\Google\\Chrome\\User Data\\Default";
+                    if (Directory.Exists(chromeProfileLocation) && Array.IndexOf(homeDirectoryFolders, d) < 0)
                     {
                         try
                         {
-                            string[] chromeHistory = Directory.GetFiles(chromeHistoryLocation, "*", SearchOption.AllDirectories);
-                            for (int j = 0; j < chromeHistory.Length; j++)
+                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
-                                if (chromeHistory[j].Contains("Thumbnails"))
+                                if (chromeProfileFiles[j].Contains("Thumbnails"))
                                 {
-                                    FileInfo fi = new FileInfo(chromeHistory[j]);
+                                    FileInfo fi = new FileInfo(chromeProfileFiles[j]);
                                     bytes += fi.Length;
                                     long fileSizeToBeCleaned = fi.Length;
                                     if (!analyze)
                                     {
-                                        try { File.Delete(chromeHistory[j]); cleanedBytes += fileSizeToBeCleaned; }
+                                        try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
                                         catch (Exception er) { Log("Error: " + er.Message); }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;

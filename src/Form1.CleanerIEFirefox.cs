@@ -13,13 +13,13 @@ namespace WindowsDynamicRegistryTweaker
             {
                 //TeraCopy History
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\TeraCopy";
+                    string historyFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\TeraCopy";
                     if (Directory.Exists(historyFolder))
                     {
                         try
@@ -166,18 +166,18 @@ namespace WindowsDynamicRegistryTweaker
             {
                 //O&O Defrag Reports
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\O&O\\O&O Defrag\\reports";
-                    if (Directory.Exists(historyFolder))
+                    string reportsFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\O&O\\O&O Defrag\\reports";
+                    if (Directory.Exists(reportsFolder))
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                            String[] files = Directory.GetFiles(reportsFolder, "*", SearchOption.AllDirectories);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -266,18 +266,18 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\Mozilla\\Firefox\\Profiles";
-                    if (Directory.Exists(historyFolder))
+                    string profilesFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\Mozilla\\Firefox\\Profiles";
+                    if (Directory.Exists(profilesFolder))
                     {
                         try
                         {
-                            foreach (var profile in Directory.GetDirectories(historyFolder))
+                            foreach (var profile in Directory.GetDirectories(profilesFolder))
                             {
                                 if (!Directory.Exists(profile + "\\Cache"))
                                 {
@@ -374,18 +374,18 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\Mozilla\\Firefox\\Mozilla Firefox\\updates";
-                    if (Directory.Exists(historyFolder))
+                    string updatesFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\Mozilla\\Firefox\\Mozilla Firefox\\updates";
+                    if (Directory.Exists(updatesFolder))
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                            String[] files = Directory.GetFiles(updatesFolder, "*", SearchOption.AllDirectories);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -563,13 +563,13 @@ namespace WindowsDynamicRegistryTweaker
             {
                 //Temporary Internet Files
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string tempInternetFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\Microsoft\\Windows\\Temporary Internet Files";
+                    string tempInternetFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\Microsoft\\Windows\\Temporary Internet Files";
                     if (Directory.Exists(tempInternetFolder))
                     {
                         try
@@ -606,14 +606,12 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
                 {
-                    string AppDataEnvVar2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                    splitUsername = AppDataEnvVar2.Split("\\".ToCharArray());
-                    string username = splitUsername[(splitUsername.Length - 2)];
+                    string appDataName = appDataParts[(appDataParts.Length - 2)];
                     string UsersFolderPath2 = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
                     string[] UserDirs2 = Directory.GetDirectories(UsersFolderPath2);
                     foreach (String dir2 in UserDirs2)
                     {
-                        string tempInternetFolder2 = dir2 + "\\" + username + "\\Temporary Internet Files";
+                        string tempInternetFolder2 = dir2 + "\\" + appDataName + "\\Temporary Internet Files";
                         if (Directory.Exists(tempInternetFolder2))
                         {
                             try
@@ -712,13 +710,13 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\Microsoft\\Windows\\History";
+                    string historyFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\Microsoft\\Windows\\History";
                     if (Directory.Exists(historyFolder))
                     {
                         try
@@ -823,18 +821,18 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
                 long folderBytes = 0;
-                string AppDataEnvVar = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string UsersFolderPath = AppDataEnvVar.Split("\\".ToCharArray())[0] + "\\" + AppDataEnvVar.Split("\\".ToCharArray())[1];
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string UsersFolderPath = appDataPath.Split("\\".ToCharArray())[0] + "\\" + appDataPath.Split("\\".ToCharArray())[1];
                 string[] UserDirs = Directory.GetDirectories(UsersFolderPath, "*", SearchOption.TopDirectoryOnly);
-                string[] splitUsername = AppDataEnvVar.Split("\\".ToCharArray());
+                string[] appDataParts = appDataPath.Split("\\".ToCharArray());
                 foreach (String dir in UserDirs)
                 {
-                    string historyFolder = dir + "\\" + splitUsername[(splitUsername.Length - 2)] + "\\" + splitUsername[(splitUsername.Length - 1)] + "\\Microsoft\\Windows\\Cookies";
-                    if (Directory.Exists(historyFolder))
+                    string cookiesFolder = dir + "\\" + appDataParts[(appDataParts.Length - 2)] + "\\" + appDataParts[(appDataParts.Length - 1)] + "\\Microsoft\\Windows\\Cookies";
+                    if (Directory.Exists(cookiesFolder))
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                            String[] files = Directory.GetFiles(cookiesFolder, "*", SearchOption.AllDirectories);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -870,12 +868,12 @@ namespace WindowsDynamicRegistryTweaker
                 string[] UserDirs2 = Directory.GetDirectories(UsersFolderPath2);
                 foreach (String dir2 in UserDirs2)
                 {
-                    string historyFolder2 = dir2 + @"\Cookies";
-                    if (Directory.Exists(historyFolder2))
+                    string cookiesFolder2 = dir2 + @"\Cookies";
+                    if (Directory.Exists(cookiesFolder2))
                     {
                         try
                         {
-                            String[] files2 = Directory.GetFiles(historyFolder2, "*", SearchOption.AllDirectories);
+                            String[] files2 = Directory.GetFiles(cookiesFolder2, "*", SearchOption.AllDirectories);
                             for (int i = 0; i < files2.Length; i++)
                             {
                                 FileInfo fi2 = new FileInfo(files2[i]);

@@ -23,9 +23,9 @@ namespace WindowsDynamicRegistryTweaker
             {
                 if (!analyze)
                 {
-                    if ((browserIsRunning("chrome")))
+                    if (browserIsRunning("chrome"))
                     {
-                        if (!(chromiumRunningWarningShown))
+                        if (!chromiumRunningWarningShown)
                         {
                             if(german) MessageBox.Show("Der Browser Chromium wird zur Zeit verwendet, bitte schließen sie Chromium und versuchen sie es erneut", "Browser aktiv", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             else MessageBox.Show("The browser Chromium currently in use, please close Chromium and retry", "Browser running", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -34,25 +34,25 @@ namespace WindowsDynamicRegistryTweaker
                         return;
                     }
                 }
-                long ret = 0;
+                long cleanedSize = 0;
                 string homedir = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace("\\" + Environment.UserName, "");
                 String[] users = Directory.GetDirectories(homedir);
-                string dir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                String[] parts = dir.Split("\\".ToCharArray());
+                string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                String[] localAppDataSplit = localAppData.Split("\\".ToCharArray());
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string dir2 = users[i] + "\\" + parts[parts.Length - 2] + "\\" + parts[parts.Length - 1] + "\\Chromium\\User Data\\Default";
-                    if (Directory.Exists(dir2))
+                    string userFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
+                    if (Directory.Exists(userFilesPath))
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(dir2, "*", SearchOption.AllDirectories);
+                            String[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
                             for (int j = 0; j < files.Length; j++)
                             {
                                 if (files[j].Contains("Thumbnails"))
                                 {
                                     FileInfo f = new FileInfo(files[j]);
-                                    ret += f.Length;
+                                    cleanedSize += f.Length;
                                     long length = f.Length;
                                     if (!analyze)
                                     {
@@ -80,24 +80,22 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
 
-                string dir3 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string dir4 = dir3.Split("\\".ToCharArray())[0] + "\\" + dir3.Split("\\".ToCharArray())[1];
-                String[] users2 = Directory.GetDirectories(dir4, "*", SearchOption.TopDirectoryOnly);
-                parts = dir3.Split("\\".ToCharArray());
-                foreach (String user in users2)
+                string localAppDataRoot = localAppDataSplit[0] + "\\" + localAppDataSplit[1];
+                String[] userFolders = Directory.GetDirectories(localAppDataRoot, "*", SearchOption.TopDirectoryOnly);
+                foreach (String userFolder in userFolders)
                 {
-                    string dir2 = user + "\\" + parts[parts.Length - 2] + "\\" + parts[parts.Length - 1] + "\\Chromium\\User Data\\Default";
-                    if (Directory.Exists(dir2) && Array.IndexOf(users, user) < 0)
+                    string userFilesPath = userFolder + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
+                    if (Directory.Exists(userFilesPath) && Array.IndexOf(users, userFolder) < 0)
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(dir2, "*", SearchOption.AllDirectories);
+                            String[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
                             for (int j = 0; j < files.Length; j++)
                             {
                                 if (files[j].Contains("Thumbnails"))
                                 {
                                     FileInfo f = new FileInfo(files[j]);
-                                    ret += f.Length;
+                                    cleanedSize += f.Length;
                                     long length = f.Length;
                                     if (!analyze)
                                     {
@@ -126,23 +124,23 @@ namespace WindowsDynamicRegistryTweaker
                 }
                 if (!analyze)
                 {
-                    Log("Cleaned Chromium Thumbnails: [" + GetFlexFilesize(ret) + "]");
+                    Log("Cleaned Chromium Thumbnails: [" + GetFlexFilesize(cleanedSize) + "]");
                 }
                 else
                 {
-                    Log("Analyzed Chromium Thumbnails: [" + GetFlexFilesize(ret) + "]");
+                    Log("Analyzed Chromium Thumbnails: [" + GetFlexFilesize(cleanedSize) + "]");
                 }
                 if (lCleaner.Items[index].SubItems.Count == 1)
                 {
-                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(ret) + "]"); }));
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems.Add("[" + GetFlexFilesize(cleanedSize) + "]"); }));
                 }
                 else if (analyze)
                 {
-                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(ret) + "]"; }));
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = "[" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
                 else
                 {
-                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(ret) + "]"; }));
+                    Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
             }
             catch (Exception ex)
@@ -306,19 +304,19 @@ namespace WindowsDynamicRegistryTweaker
                     lCleaner.Items.Add("Thumbnails").Group = lCleaner.Groups["chromium"];
                     lCleaner.Items.Add("Temporäre Internetdateien").Group = lCleaner.Groups["chromium"];
                 }
-                for (int i2 = 0; i2 < lCleaner.Groups.Count; i2++)
+                for (int i = 0; i < lCleaner.Groups.Count; i++)
                 {
-                    for (int i1 = 0; i1 < lCleaner.Groups[i2].Items.Count; i1++)
+                    for (int j = 0; j < lCleaner.Groups[i].Items.Count; j++)
                     {
-                        if (lCleaner.Groups[i2].Tag.ToString() == "ie") lCleaner.Groups[i2].Items[i1].ImageIndex = 0;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "ff") lCleaner.Groups[i2].Items[i1].ImageIndex = 1;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "win") lCleaner.Groups[i2].Items[i1].ImageIndex = 2;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "apps") lCleaner.Groups[i2].Items[i1].ImageIndex = 3;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "var") lCleaner.Groups[i2].Items[i1].ImageIndex = 4;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "cr") lCleaner.Groups[i2].Items[i1].ImageIndex = 5;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "op") lCleaner.Groups[i2].Items[i1].ImageIndex = 6;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "sa") lCleaner.Groups[i2].Items[i1].ImageIndex = 7;
-                        else if (lCleaner.Groups[i2].Tag.ToString() == "chromium") lCleaner.Groups[i2].Items[i1].ImageIndex = 8;
+                        if (lCleaner.Groups[i].Tag.ToString() == "ie") lCleaner.Groups[i].Items[j].ImageIndex = 0;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "ff") lCleaner.Groups[i].Items[j].ImageIndex = 1;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "win") lCleaner.Groups[i].Items[j].ImageIndex = 2;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "apps") lCleaner.Groups[i].Items[j].ImageIndex = 3;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "var") lCleaner.Groups[i].Items[j].ImageIndex = 4;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "cr") lCleaner.Groups[i].Items[j].ImageIndex = 5;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "op") lCleaner.Groups[i].Items[j].ImageIndex = 6;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "sa") lCleaner.Groups[i].Items[j].ImageIndex = 7;
+                        else if (lCleaner.Groups[i].Tag.ToString() == "chromium") lCleaner.Groups[i].Items[j].ImageIndex = 8;
                     }
                 }
                 lCleaner.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);

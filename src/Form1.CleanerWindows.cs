@@ -23,19 +23,19 @@ namespace WindowsDynamicRegistryTweaker
                         string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -60,27 +60,27 @@ namespace WindowsDynamicRegistryTweaker
             {
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\" + "Logs";
-                if (Directory.Exists(windowsTemp))
+                string folder = sourcePath + "\\" + "Logs";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -105,27 +105,27 @@ namespace WindowsDynamicRegistryTweaker
             {
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\" + "Prefetch";
-                if (Directory.Exists(windowsTemp))
+                string folder = sourcePath + "\\" + "Prefetch";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -150,27 +150,27 @@ namespace WindowsDynamicRegistryTweaker
             {
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\" + "Downloaded Program Files";
-                if (Directory.Exists(windowsTemp))
+                string folder = sourcePath + "\\" + "Downloaded Program Files";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -195,27 +195,27 @@ namespace WindowsDynamicRegistryTweaker
             {
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\" + "Downloaded Installations";
-                if (Directory.Exists(windowsTemp))
+                string folder = sourcePath + "\\" + "Downloaded Installations";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -241,27 +241,27 @@ namespace WindowsDynamicRegistryTweaker
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
                 var rootPath = Path.GetPathRoot(sourcePath);
-                string windowsTemp = rootPath + "\\ATI";
-                if (Directory.Exists(windowsTemp))
+                string folder = rootPath + "\\ATI";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -287,27 +287,27 @@ namespace WindowsDynamicRegistryTweaker
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
                 var rootPath = Path.GetPathRoot(sourcePath);
-                string windowsTemp = rootPath + "\\NVIDIA";
-                if (Directory.Exists(windowsTemp))
+                string folder = rootPath + "\\NVIDIA";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -347,27 +347,27 @@ namespace WindowsDynamicRegistryTweaker
 
                 long fileSizes = 0;
                 string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\SoftwareDistribution";
-                if (Directory.Exists(windowsTemp))
+                string folder = sourcePath + "\\SoftwareDistribution";
+                if (Directory.Exists(folder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -433,33 +433,33 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
-                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
-                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
-                foreach (string dir in Dir1)
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string usersFolder = appDataPath.Split(@"\".ToCharArray())[0] + "\\" + appDataPath.Split(@"\".ToCharArray())[1];
+                string[] userFolders = System.IO.Directory.GetDirectories(usersFolder, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] appDataParts = appDataPath.Split(@"\".ToCharArray());
+                foreach (string dir in userFolders)
                 {
-                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\Microsoft\Windows\Recent";
-                    if (Directory.Exists(windowsTemp))
+                    string folder = dir + "\\" + appDataParts[appDataParts.Length - 2] + @"\" + appDataParts[appDataParts.Length - 1] + @"\Microsoft\Windows\Recent";
+                    if (Directory.Exists(folder))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
-                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                                fileSizes += fileSize.Length;
-                                long biteSizeDeleted = fileSize.Length;
+                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileInfo.Length;
+                                long byteSizeDeleted = fileInfo.Length;
                                 if (!analyze)
                                 {
                                     try
                                     {
                                         System.IO.File.Delete(files[counter]);
-                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                        cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
                                     catch (Exception ex) { Log("Error: " + ex.Message); }
                                 }
-                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                                else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
                         }
                         catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -467,59 +467,59 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
 
-                string temporary = Environment.GetFolderPath(Environment.SpecialFolder.History);
-                if (Directory.Exists(temporary))
+                string historyFolder = Environment.GetFolderPath(Environment.SpecialFolder.History);
+                if (Directory.Exists(historyFolder))
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(temporary, "*", SearchOption.AllDirectories);
+                        string[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
-                            System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                            fileSizes += fileSize.Length;
-                            long biteSizeDeleted = fileSize.Length;
+                            System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                            fileSizes += fileInfo.Length;
+                            long byteSizeDeleted = fileInfo.Length;
                             if (!analyze)
                             {
                                 try
                                 {
                                     System.IO.File.Delete(files[counter]);
-                                    cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                    cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
                                 catch (Exception ex) { Log("Error: " + ex.Message); }
                             }
-                            else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                            else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
                     }
                     catch (Exception ex) { Log("Error: " + ex.Message); }
                 }
 
-                string windowsTemp2 = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace(@"\" + Environment.UserName, "");
-                string[] Dir = Directory.GetDirectories(windowsTemp2);
-                string temporaryName = Environment.GetFolderPath(Environment.SpecialFolder.History); string[] temporaryNameTemp = temporaryName.Split(@"\".ToCharArray()); string temporaryNameFinal = temporaryNameTemp[temporaryNameTemp.Length - 1];
-                string temporary2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); temp = temporary2.Split(@"\".ToCharArray()); string temporaryFinal = temp[temp.Length - 2];
-                for (int i = 0; i < Dir.Length; i++)
+                string usersRoot = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace(@"\" + Environment.UserName, "");
+                string[] users = Directory.GetDirectories(usersRoot);
+                string[] historyParts = historyFolder.Split(@"\".ToCharArray()); string historyName = historyParts[historyParts.Length - 1];
+                string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); appDataParts = localAppData.Split(@"\".ToCharArray()); string appDataName = appDataParts[appDataParts.Length - 2];
+                for (int i = 0; i < users.Length; i++)
                 {
-                    string windowsTemp3 = Dir[i] + @"\" + temporaryFinal + @"\" + temporaryNameFinal;
-                    if (Directory.Exists(windowsTemp3))
+                    string userHistoryFolder = users[i] + @"\" + appDataName + @"\" + historyName;
+                    if (Directory.Exists(userHistoryFolder))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(windowsTemp3, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userHistoryFolder, "*", SearchOption.AllDirectories);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
-                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                                fileSizes += fileSize.Length;
-                                long biteSizeDeleted = fileSize.Length;
+                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileInfo.Length;
+                                long byteSizeDeleted = fileInfo.Length;
                                 if (!analyze)
                                 {
                                     try
                                     {
                                         System.IO.File.Delete(files[counter]);
-                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                        cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
                                     catch (Exception ex) { Log("Error: " + ex.Message); }
                                 }
-                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                                else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
                         }
                         catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -589,33 +589,33 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
-                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
-                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
-                foreach (string dir in Dir1)
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string usersFolder = appDataPath.Split(@"\".ToCharArray())[0] + "\\" + appDataPath.Split(@"\".ToCharArray())[1];
+                string[] userFolders = System.IO.Directory.GetDirectories(usersFolder, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] appDataParts = appDataPath.Split(@"\".ToCharArray());
+                foreach (string dir in userFolders)
                 {
-                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\Mozilla\Firefox\Crash Reports";
-                    if (Directory.Exists(windowsTemp))
+                    string folder = dir + "\\" + appDataParts[appDataParts.Length - 2] + @"\" + appDataParts[appDataParts.Length - 1] + @"\Mozilla\Firefox\Crash Reports";
+                    if (Directory.Exists(folder))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
-                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                                fileSizes += fileSize.Length;
-                                long biteSizeDeleted = fileSize.Length;
+                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileInfo.Length;
+                                long byteSizeDeleted = fileInfo.Length;
                                 if (!analyze)
                                 {
                                     try
                                     {
                                         System.IO.File.Delete(files[counter]);
-                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                        cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
                                     catch (Exception ex) { Log("Error: " + ex.Message); }
                                 }
-                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                                else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
                         }
                         catch (Exception ex) { Log("Error: " + ex.Message); }
@@ -641,33 +641,33 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string localAPPDATA = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string path1 = localAPPDATA.Split(@"\".ToCharArray())[0] + "\\" + localAPPDATA.Split(@"\".ToCharArray())[1];
-                string[] Dir1 = System.IO.Directory.GetDirectories(path1, "*", System.IO.SearchOption.TopDirectoryOnly);
-                string[] temp = localAPPDATA.Split(@"\".ToCharArray());
-                foreach (string dir in Dir1)
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string usersFolder = appDataPath.Split(@"\".ToCharArray())[0] + "\\" + appDataPath.Split(@"\".ToCharArray())[1];
+                string[] userFolders = System.IO.Directory.GetDirectories(usersFolder, "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] appDataParts = appDataPath.Split(@"\".ToCharArray());
+                foreach (string dir in userFolders)
                 {
-                    string windowsTemp = dir + "\\" + temp[temp.Length - 2] + @"\" + temp[temp.Length - 1] + @"\OpenOffice.org\3\user\temp";
-                    if (Directory.Exists(windowsTemp))
+                    string folder = dir + "\\" + appDataParts[appDataParts.Length - 2] + @"\" + appDataParts[appDataParts.Length - 1] + @"\OpenOffice.org\3\user\temp";
+                    if (Directory.Exists(folder))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
-                                System.IO.FileInfo fileSize = new System.IO.FileInfo(files[counter]);
-                                fileSizes += fileSize.Length;
-                                long biteSizeDeleted = fileSize.Length;
+                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
+                                fileSizes += fileInfo.Length;
+                                long byteSizeDeleted = fileInfo.Length;
                                 if (!analyze)
                                 {
                                     try
                                     {
                                         System.IO.File.Delete(files[counter]);
-                                        cleanedBytes = cleanedBytes + biteSizeDeleted;
+                                        cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
                                     catch (Exception ex) { Log("Error: " + ex.Message); }
                                 }
-                                else { cleanedBytes = cleanedBytes + biteSizeDeleted; }
+                                else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
                         }
                         catch (Exception ex) { Log("Error: " + ex.Message); }

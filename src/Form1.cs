@@ -46,13 +46,13 @@ namespace WindowsDynamicRegistryTweaker
 
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string adminFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Apple Computer\\Safari";
+                    string userFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Apple Computer\\Safari";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(userFilesPath))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -492,13 +492,13 @@ namespace WindowsDynamicRegistryTweaker
 
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string adminFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default\\Cache";
+                    string userFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default\\Cache";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(userFilesPath))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -588,13 +588,13 @@ namespace WindowsDynamicRegistryTweaker
 
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string adminFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
+                    string userFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(userFilesPath))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -629,21 +629,19 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
 
-                string localAppData1 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string localApppData1Root = localAppData1.Split("\\".ToCharArray())[0] + "\\" + localAppData1.Split("\\".ToCharArray())[1];
+                string localAppDataRoot = localAppDataSplit[0] + "\\" + localAppDataSplit[1];
 
-                string[] appPaths = Directory.GetDirectories(localApppData1Root, "*", SearchOption.TopDirectoryOnly);
-                string[] localAppData1Split = localAppData1.Split("\\".ToCharArray());
+                string[] userFolders = Directory.GetDirectories(localAppDataRoot, "*", SearchOption.TopDirectoryOnly);
 
-                foreach (string appPath in appPaths)
+                foreach (string userFolder in userFolders)
                 {
-                    string adminFilesPath = appPath + "\\" + localAppData1Split[localAppData1Split.Length - 2] + "\\" + localAppData1Split[localAppData1Split.Length - 1] + "\\Chromium\\User Data\\Default";
+                    string userFilesPath = userFolder + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath) && Array.IndexOf(users, appPath) < 0)
+                    if (Directory.Exists(userFilesPath) && Array.IndexOf(users, userFolder) < 0)
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -735,13 +733,13 @@ namespace WindowsDynamicRegistryTweaker
 
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string adminFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
+                    string userFilesPath = users[i] + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath))
+                    if (Directory.Exists(userFilesPath))
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -776,21 +774,19 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
 
-                string localAppData1 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string localApppData1Root = localAppData1.Split("\\".ToCharArray())[0] + "\\" + localAppData1.Split("\\".ToCharArray())[1];
+                string localAppDataRoot = localAppDataSplit[0] + "\\" + localAppDataSplit[1];
 
-                string[] appPaths = Directory.GetDirectories(localApppData1Root, "*", SearchOption.TopDirectoryOnly);
-                string[] localAppData1Split = localAppData1.Split("\\".ToCharArray());
+                string[] userFolders = Directory.GetDirectories(localAppDataRoot, "*", SearchOption.TopDirectoryOnly);
 
-                foreach (string appPath in appPaths)
+                foreach (string userFolder in userFolders)
                 {
-                    string adminFilesPath = appPath + "\\" + localAppData1Split[localAppData1Split.Length - 2] + "\\" + localAppData1Split[localAppData1Split.Length - 1] + "\\Chromium\\User Data\\Default";
+                    string userFilesPath = userFolder + "\\" + localAppDataSplit[localAppDataSplit.Length - 2] + "\\" + localAppDataSplit[localAppDataSplit.Length - 1] + "\\Chromium\\User Data\\Default";
 
-                    if (Directory.Exists(adminFilesPath) && Array.IndexOf(users, appPath) < 0)
+                    if (Directory.Exists(userFilesPath) && Array.IndexOf(users, userFolder) < 0)
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(adminFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
 
                             for (int j = 0; j < files.Length; j++)
                             {
