@@ -68,26 +68,26 @@ namespace WindowsDynamicRegistryTweaker
                                 {
 
                                     bool checkedTheTweak = true;
-                                    int counterStage2 = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
-                                    for (int k = 0; k < counterStage2; k++)
+                                    int valueCount = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
+                                    for (int k = 0; k < valueCount; k++)
                                     {
                                         object o;
                                         o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
                                         if (o != null && o.ToString() == "System.Byte[]")
                                         {
-                                            byte[] bA = (byte[])o;
-                                            byte[] cA = new byte[(tweakline[6 + 5 * k]).Length];
+                                            byte[] storedBytes = (byte[])o;
+                                            byte[] tweakBytes = new byte[(tweakline[6 + 5 * k]).Length];
                                             for (int l = 0; l < (tweakline[6 + 5 * k]).Length; l++)
                                             {
-                                                cA[l] = Convert.ToByte((tweakline[6 + 5 * k]).Substring(l, 1), CultureInfo.InvariantCulture);
+                                                tweakBytes[l] = Convert.ToByte((tweakline[6 + 5 * k]).Substring(l, 1), CultureInfo.InvariantCulture);
                                             }
-                                            if (bA.Length != cA.Length)
+                                            if (storedBytes.Length != tweakBytes.Length)
                                             {
                                                 checkedTheTweak = false;
                                             }
-                                            for (int x = 0; x < bA.Length && x < cA.Length; x++)
+                                            for (int x = 0; x < storedBytes.Length && x < tweakBytes.Length; x++)
                                             {
-                                                if (bA[x] != cA[x])
+                                                if (storedBytes[x] != tweakBytes[x])
                                                 {
                                                     checkedTheTweak = false;
                                                     break;
@@ -118,24 +118,24 @@ namespace WindowsDynamicRegistryTweaker
 
                                     if (!german)
                                     {
-                                        linknode.Text = tweakline[8 + ((counterStage2 - 1) * 5)];
+                                        linknode.Text = tweakline[8 + ((valueCount - 1) * 5)];
 
                                     }
                                     if (german)
                                     {
-                                        linknode.Text = tweakline[10 + ((counterStage2 - 1) * 5)];
+                                        linknode.Text = tweakline[10 + ((valueCount - 1) * 5)];
                                     }
                                     if (showRecommendationsInColour == true)
                                     {
-                                        if (tweakline[12 + ((counterStage2 - 1) * 5)] == "0")
+                                        if (tweakline[12 + ((valueCount - 1) * 5)] == "0")
                                         {
                                             linknode.ForeColor = Color.Green;
                                         }
-                                        else if (tweakline[12 + ((counterStage2 - 1) * 5)] == "1")
+                                        else if (tweakline[12 + ((valueCount - 1) * 5)] == "1")
                                         {
                                             linknode.ForeColor = Color.DarkOrange;
                                         }
-                                        else if (tweakline[12 + ((counterStage2 - 1) * 5)] == "2")
+                                        else if (tweakline[12 + ((valueCount - 1) * 5)] == "2")
                                         {
                                             linknode.ForeColor = Color.Red;
                                         }
@@ -194,22 +194,22 @@ namespace WindowsDynamicRegistryTweaker
                                         {
                                             if (o.ToString() == "System.Byte[]")
                                             {
-                                                byte[] bA = (byte[])o;
-                                                byte[] cA = new byte[(tweakline[5]).Length];
+                                                byte[] storedBytes = (byte[])o;
+                                                byte[] tweakBytes = new byte[(tweakline[5]).Length];
                                                 for (int x = 0; x < (tweakline[5]).Length; x++)
                                                 {
-                                                    cA[x] = Convert.ToByte((tweakline[5]).Substring(x, 1), CultureInfo.InvariantCulture);
+                                                    tweakBytes[x] = Convert.ToByte((tweakline[5]).Substring(x, 1), CultureInfo.InvariantCulture);
                                                 }
-                                                if (bA.Length != cA.Length)
+                                                if (storedBytes.Length != tweakBytes.Length)
                                                 {
                                                     checkedTheTweak = false;
                                                     tweaksStatusOnLoad[j] = 0;
                                                 }
                                                 else
                                                 {
-                                                    for (int x = 0; x < bA.Length; x++)
+                                                    for (int x = 0; x < storedBytes.Length; x++)
                                                     {
-                                                        if (bA[x] != cA[x])
+                                                        if (storedBytes[x] != tweakBytes[x])
                                                         {
                                                             checkedTheTweak = false;
                                                             break;
@@ -403,26 +403,26 @@ namespace WindowsDynamicRegistryTweaker
                                 {
 
                                     bool checkedTheTweak = true;
-                                    int counterStage2 = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
-                                    for (int k = 0; k < counterStage2; k++)
+                                    int valueCount = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
+                                    for (int k = 0; k < valueCount; k++)
                                     {
                                         object o;
                                         o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
                                         if (o != null && o.ToString() == "System.Byte[]")
                                         {
-                                            byte[] bA = (byte[])o;
-                                            byte[] cA = new byte[(tweakline[6 + 5 * k]).Length];
+                                            byte[] storedBytes = (byte[])o;
+                                            byte[] tweakBytes = new byte[(tweakline[6 + 5 * k]).Length];
                                             for (int l = 0; l < (tweakline[6 + 5 * k]).Length; l++)
                                             {
-                                                cA[l] = Convert.ToByte((tweakline[6 + 5 * k]).Substring(l, 1), CultureInfo.InvariantCulture);
+                                                tweakBytes[l] = Convert.ToByte((tweakline[6 + 5 * k]).Substring(l, 1), CultureInfo.InvariantCulture);
                                             }
-                                            if (bA.Length != cA.Length)
+                                            if (storedBytes.Length != tweakBytes.Length)
                                             {
                                                 checkedTheTweak = false;
                                             }
-                                            for (int x = 0; x < bA.Length && x < cA.Length; x++)
+                                            for (int x = 0; x < storedBytes.Length && x < tweakBytes.Length; x++)
                                             {
-                                                if (bA[x] != cA[x])
+                                                if (storedBytes[x] != tweakBytes[x])
                                                 {
                                                     checkedTheTweak = false;
                                                     break;
@@ -453,24 +453,24 @@ namespace WindowsDynamicRegistryTweaker
 
                                     if (!german)
                                     {
-                                        linknode.Text = tweakline[8 + ((counterStage2 - 1) * 5)];
+                                        linknode.Text = tweakline[8 + ((valueCount - 1) * 5)];
 
                                     }
                                     if (german)
                                     {
-                                        linknode.Text = tweakline[10 + ((counterStage2 - 1) * 5)];
+                                        linknode.Text = tweakline[10 + ((valueCount - 1) * 5)];
                                     }
                                     if (showRecommendationsInColour == true)
                                     {
-                                        if (tweakline[12 + ((counterStage2 - 1) * 5)] == "0")
+                                        if (tweakline[12 + ((valueCount - 1) * 5)] == "0")
                                         {
                                             linknode.ForeColor = Color.Green;
                                         }
-                                        else if (tweakline[12 + ((counterStage2 - 1) * 5)] == "1")
+                                        else if (tweakline[12 + ((valueCount - 1) * 5)] == "1")
                                         {
                                             linknode.ForeColor = Color.DarkOrange;
                                         }
-                                        else if (tweakline[12 + ((counterStage2 - 1) * 5)] == "2")
+                                        else if (tweakline[12 + ((valueCount - 1) * 5)] == "2")
                                         {
                                             linknode.ForeColor = Color.Red;
                                         }
@@ -530,22 +530,22 @@ namespace WindowsDynamicRegistryTweaker
                                         {
                                             if (o.ToString() == "System.Byte[]")
                                             {
-                                                byte[] bA = (byte[])o;
-                                                byte[] cA = new byte[(tweakline[5]).Length];
+                                                byte[] storedBytes = (byte[])o;
+                                                byte[] tweakBytes = new byte[(tweakline[5]).Length];
                                                 for (int x = 0; x < (tweakline[5]).Length; x++)
                                                 {
-                                                    cA[x] = Convert.ToByte((tweakline[5]).Substring(x, 1), CultureInfo.InvariantCulture);
+                                                    tweakBytes[x] = Convert.ToByte((tweakline[5]).Substring(x, 1), CultureInfo.InvariantCulture);
                                                 }
-                                                if (bA.Length != cA.Length)
+                                                if (storedBytes.Length != tweakBytes.Length)
                                                 {
                                                     checkedTheTweak = false;
                                                     tweaksStatusOnLoad[j] = 0;
                                                 }
                                                 else
                                                 {
-                                                    for (int x = 0; x < bA.Length; x++)
+                                                    for (int x = 0; x < storedBytes.Length; x++)
                                                     {
-                                                        if (bA[x] != cA[x])
+                                                        if (storedBytes[x] != tweakBytes[x])
                                                         {
                                                             checkedTheTweak = false;
                                                             break;
@@ -875,18 +875,18 @@ namespace WindowsDynamicRegistryTweaker
                 if (tweak.Length > 12)
                 {
 
-                    int counterStage2 = Int32.Parse(tweak[0], CultureInfo.InvariantCulture);
-                    for (int i = 0; i < counterStage2; i++)
+                    int valueCount = Int32.Parse(tweak[0], CultureInfo.InvariantCulture);
+                    for (int i = 0; i < valueCount; i++)
                     {
                         if (i == 0)
                         {
                             if (!disable)
                             {
-                                Log("Enabled Tweak: " + tweak[8 + (5 * (counterStage2 - 1))]);
+                                Log("Enabled Tweak: " + tweak[8 + (5 * (valueCount - 1))]);
                             }
                             else
                             {
-                                Log("Disabled Tweak: " + tweak[8 + (5 * (counterStage2 - 1))]);
+                                Log("Disabled Tweak: " + tweak[8 + (5 * (valueCount - 1))]);
                             }
                         }
                         string data = "";

@@ -60,8 +60,8 @@ namespace WindowsDynamicRegistryTweaker
                             isEnabled = true;
                         }
 
-                        WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-                        if (!pricipal.IsInRole(WindowsBuiltInRole.Administrator))
+                        WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+                        if (!principal.IsInRole(WindowsBuiltInRole.Administrator))
                         {
                             gotAdminRights = false;
                         }
@@ -396,8 +396,8 @@ namespace WindowsDynamicRegistryTweaker
                         OSid = 1;
                         isXP = true;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(1, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(1, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -414,8 +414,8 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         OSid = 2;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(2, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(2, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -432,8 +432,8 @@ namespace WindowsDynamicRegistryTweaker
                         OSid = 3;
                         isWindows7 = true;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(3, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(3, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -450,8 +450,8 @@ namespace WindowsDynamicRegistryTweaker
 
                         this.categories[8] = "Action-Center";
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(4, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(4, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -477,16 +477,16 @@ namespace WindowsDynamicRegistryTweaker
                 else
                 {
 
-                    int servicepackmajor = Environment.OSVersion.Version.Major;
-                    int servicepackminor = Environment.OSVersion.Version.Minor;
+                    int versionMajor = Environment.OSVersion.Version.Major;
+                    int versionMinor = Environment.OSVersion.Version.Minor;
 
-                    if ((servicepackmajor == 5 && servicepackminor == 1) || overrideOSID == 1)
+                    if ((versionMajor == 5 && versionMinor == 1) || overrideOSID == 1)
                     {
                         OSid = 1;
                         isXP = true;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(1, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(1, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -499,12 +499,12 @@ namespace WindowsDynamicRegistryTweaker
                         this.AdaptUIforXP();
                     }
 
-                    else if ((servicepackmajor == 6 && servicepackminor == 0) || overrideOSID == 2)
+                    else if ((versionMajor == 6 && versionMinor == 0) || overrideOSID == 2)
                     {
                         OSid = 2;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(2, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(2, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -514,15 +514,15 @@ namespace WindowsDynamicRegistryTweaker
                         Log("OS: Windows Vista");
                     }
 
-                    else if ((servicepackmajor == 6 && servicepackminor == 1) || overrideOSID == 3)
+                    else if ((versionMajor == 6 && versionMinor == 1) || overrideOSID == 3)
                     {
                         this.categories[8] = "Action-Center";
 
                         OSid = 3;
                         isWindows7 = true;
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(3, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(3, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {
@@ -532,15 +532,15 @@ namespace WindowsDynamicRegistryTweaker
                         Log("OS: Windows 7");
                     }
 
-                    else if ((servicepackmajor == 6 && servicepackminor == 2) || overrideOSID == 4)
+                    else if ((versionMajor == 6 && versionMinor == 2) || overrideOSID == 4)
                     {
                         OSid = 4;
                         isWindows8 = true;
 
                         this.categories[8] = "Action-Center";
 
-                        bool isVistaR2 = false;
-                        LoadTreeView(4, false, null, ref isVistaR2);
+                        bool errorLoadingProfile = false;
+                        LoadTreeView(4, false, null, ref errorLoadingProfile);
 
                         if (!reload)
                         {

@@ -67,18 +67,18 @@ namespace WindowsDynamicRegistryTweaker
 
                         if (DR == DialogResult.Yes)
                         {
-                            Process Aero_Stop = new Process();
-                            Aero_Stop.StartInfo.FileName = "net";
-                            Aero_Stop.StartInfo.Arguments = "stop uxsms";
-                            Aero_Stop.StartInfo.UseShellExecute = true;
-                            Aero_Stop.Start();
-                            Aero_Stop.WaitForExit();
+                            Process process = new Process();
+                            process.StartInfo.FileName = "net";
+                            process.StartInfo.Arguments = "stop uxsms";
+                            process.StartInfo.UseShellExecute = true;
+                            process.Start();
+                            process.WaitForExit();
 
-                            Aero_Stop.StartInfo.FileName = "net";
-                            Aero_Stop.StartInfo.Arguments = "start uxsms";
-                            Aero_Stop.StartInfo.UseShellExecute = true;
-                            Aero_Stop.Start();
-                            Aero_Stop.WaitForExit();
+                            process.StartInfo.FileName = "net";
+                            process.StartInfo.Arguments = "start uxsms";
+                            process.StartInfo.UseShellExecute = true;
+                            process.Start();
+                            process.WaitForExit();
                         }
                     }
                 }
@@ -90,26 +90,26 @@ namespace WindowsDynamicRegistryTweaker
 
                         if (DR == DialogResult.Yes)
                         {
-                            Process Aero_Stop = new Process();
-                            Aero_Stop.StartInfo.FileName = "net";
-                            Aero_Stop.StartInfo.Arguments = "stop uxsms";
-                            Aero_Stop.StartInfo.UseShellExecute = true;
-                            Aero_Stop.Start();
-                            Aero_Stop.WaitForExit();
+                            Process process = new Process();
+                            process.StartInfo.FileName = "net";
+                            process.StartInfo.Arguments = "stop uxsms";
+                            process.StartInfo.UseShellExecute = true;
+                            process.Start();
+                            process.WaitForExit();
 
-                            Aero_Stop.StartInfo.FileName = "net";
-                            Aero_Stop.StartInfo.Arguments = "start uxsms";
-                            Aero_Stop.StartInfo.UseShellExecute = true;
-                            Aero_Stop.Start();
-                            Aero_Stop.WaitForExit();
+                            process.StartInfo.FileName = "net";
+                            process.StartInfo.Arguments = "start uxsms";
+                            process.StartInfo.UseShellExecute = true;
+                            process.Start();
+                            process.WaitForExit();
                         }
                     }
                 }
                 LoadTweakerUI(true);
             }
-            catch (Exception addon_error)
+            catch (Exception ex)
             {
-                Log("Error: " + addon_error.Message);
+                Log("Error: " + ex.Message);
             }
         }
 
@@ -322,18 +322,18 @@ namespace WindowsDynamicRegistryTweaker
         /// </summary>
         private void btnSelectAll_Click(object sender, EventArgs e)
         {
-            bool allSeleted = true;
+            bool allSelected = true;
 
             for (int i = 0; i < lCleaner.Items.Count; i++)
             {
                 if (lCleaner.Items[i].Checked == false)
                 {
-                    allSeleted = false;
+                    allSelected = false;
                     break;
                 }
             }
 
-            if (allSeleted == false)
+            if (allSelected == false)
             {
                 for (int i = 0; i < lCleaner.Items.Count; i++)
                 {
@@ -457,9 +457,9 @@ namespace WindowsDynamicRegistryTweaker
                     }
                 }
             }
-            catch (Exception addon_error)
+            catch (Exception ex)
             {
-                Log("Error: " + addon_error.Message);
+                Log("Error: " + ex.Message);
             }
         }
 
@@ -472,14 +472,14 @@ namespace WindowsDynamicRegistryTweaker
             load.Filter = "Tweak Me! Profile File (*.TweakMe)|*.TweakMe";
             load.ShowDialog();
 
-            string[] tweaks = new string[1];
+            string[] profileData = new string[1];
 
             if (File.Exists(load.FileName) == true)
             {
-                tweaks = File.ReadAllLines(load.FileName);
+                profileData = File.ReadAllLines(load.FileName);
                 Log("Profile: Imported from " + load.FileName);
-                bool recommended = false;
-                LoadTreeView(OSid, true, tweaks, ref recommended);
+                bool errorLoadingProfile = false;
+                LoadTreeView(OSid, true, profileData, ref errorLoadingProfile);
 
                 if (german == true)
                 {
@@ -557,21 +557,21 @@ namespace WindowsDynamicRegistryTweaker
             string SEVEN_Profile = "124:0*104:0*35:0*138:0*123:0*125:0*154:0*164:0*89:0*83:0*38:0*41:0*29:0*150:1*149:1*126:0*121:0*143:0*151:0*112:0*22:1*139:0*21:0*8:0*114:0*158:0*166:0*161:0*1:0*130:0*30:0*44:1*116:0*14:0*13:0*118:0*153:0*46:0*11:0*141:0*168:0*12:0*28:0*128:0*87:0*42:0*27:0*142:0*2:0*26:1*88:0*62:0*85:0*37:0*91:0*25:0*145:0*117:0*132:0*133:0*146:0*136:0*64:0*92:0*160:0*60:0*100:0*34:0*122:0*103:0*131:0*152:0*67:0*68:1*96:0*95:0*94:0*65:0*70:0*69:0*80:0*79:0*48:0*10:0*101:0*155:0*15:0*16:0*19:0*17:0*18:0*156:0*20:0*127:0*50:0*23:0*0:0*137:0*98:0*3:0*36:0*97:0*140:0*170:0*40:0*39:0*61:0*58:0*144:0*90:0*31:0*74:0*73:0*129:0*93:0*7:0*75:0*77:0*99:0*147:0*115:0*148:0*6:0*9:0*45:0*169:0*52:0*111:0*108:0*110:0*51:0*109:0*163:0*55:0*47:0*54:0*53:0*86:0*107:1*63:0*119:0*120:0*32:0*33:0";
 
 
-            string[] tweaks = new string[1];
+            string[] profileData = new string[1];
 
             if (OSid == 1)
             {
-                tweaks = XP_Profile.Split("*".ToCharArray());
+                profileData = XP_Profile.Split("*".ToCharArray());
                 Log("Profile: Imported default profile : XP");
             }
             else if (OSid == 2)
             {
-                tweaks = VISTA_Profile.Split("*".ToCharArray());
+                profileData = VISTA_Profile.Split("*".ToCharArray());
                 Log("Profile: Imported default profile : Vista");
             }
             else if (OSid == 3)
             {
-                tweaks = SEVEN_Profile.Split("*".ToCharArray());
+                profileData = SEVEN_Profile.Split("*".ToCharArray());
                 Log("Profile: Imported default profile : 7");
             }
             else if (OSid == 4)
@@ -579,11 +579,11 @@ namespace WindowsDynamicRegistryTweaker
                 MessageBox.Show("Not available");
             }
 
-            bool recommended = false;
+            bool errorLoadingProfile = false;
 
-            LoadTreeView(OSid, true, tweaks, ref recommended);
+            LoadTreeView(OSid, true, profileData, ref errorLoadingProfile);
 
-            if (recommended == false)
+            if (errorLoadingProfile == false)
             {
                 if (german == true)
                 {
