@@ -75,13 +75,12 @@ namespace WindowsDynamicRegistryTweaker
                                             for (int i = 0; i < environmentVariables.Count; i++)
                                             {
                                                 environmentNames.MoveNext();
-                                                DictionaryEntry entry = new DictionaryEntry();
-                                                entry = (DictionaryEntry)environmentNames.Current;
+                                                DictionaryEntry entry = (DictionaryEntry)environmentNames.Current;
                                                 string envName = entry.Key.ToString();
 
                                                 if (DLLPath.Contains(envName))
                                                 {
-                                                    string envValue = Environment.GetEnvironmentVariable(envName.ToString());
+                                                    string envValue = Environment.GetEnvironmentVariable(envName);
                                                     string envNameComplete = "%" + envName + "%";
 
                                                     if (DLLPath.Contains(envNameComplete))
@@ -237,13 +236,12 @@ namespace WindowsDynamicRegistryTweaker
                                         for (int i = 0; i < environmentVariables.Count; i++)
                                         {
                                             environmentNames.MoveNext();
-                                            DictionaryEntry entry = new DictionaryEntry();
-                                            entry = (DictionaryEntry)environmentNames.Current;
+                                            DictionaryEntry entry = (DictionaryEntry)environmentNames.Current;
                                             string envName = entry.Key.ToString();
 
                                             if (DLLPath.Contains(envName))
                                             {
-                                                string envValue = Environment.GetEnvironmentVariable(envName.ToString());
+                                                string envValue = Environment.GetEnvironmentVariable(envName);
                                                 string envNameComplete = "%" + envName + "%";
 
                                                 if (DLLPath.Contains(envNameComplete))
@@ -372,13 +370,12 @@ namespace WindowsDynamicRegistryTweaker
                                         for (int i = 0; i < environmentVariables.Count; i++)
                                         {
                                             environmentNames.MoveNext();
-                                            DictionaryEntry entry = new DictionaryEntry();
-                                            entry = (DictionaryEntry)environmentNames.Current;
+                                            DictionaryEntry entry = (DictionaryEntry)environmentNames.Current;
                                             string envName = entry.Key.ToString();
 
                                             if (DLLPath.Contains(envName))
                                             {
-                                                string envValue = Environment.GetEnvironmentVariable(envName.ToString());
+                                                string envValue = Environment.GetEnvironmentVariable(envName);
                                                 string envNameComplete = "%" + envName + "%";
 
                                                 if (DLLPath.Contains(envNameComplete))
@@ -507,13 +504,12 @@ namespace WindowsDynamicRegistryTweaker
                                         for (int i = 0; i < environmentVariables.Count; i++)
                                         {
                                             environmentNames.MoveNext();
-                                            DictionaryEntry entry = new DictionaryEntry();
-                                            entry = (DictionaryEntry)environmentNames.Current;
+                                            DictionaryEntry entry = (DictionaryEntry)environmentNames.Current;
                                             string envName = entry.Key.ToString();
 
                                             if (DLLPath.Contains(envName))
                                             {
-                                                string envValue = Environment.GetEnvironmentVariable(envName.ToString());
+                                                string envValue = Environment.GetEnvironmentVariable(envName);
                                                 string envNameComplete = "%" + envName + "%";
 
                                                 if (DLLPath.Contains(envNameComplete))
@@ -684,8 +680,7 @@ namespace WindowsDynamicRegistryTweaker
             {
                 try
                 {
-                    string[] content;
-                    content = System.IO.File.ReadAllLines(Application.StartupPath + "\\" + "TweakMe!.settings");
+                    string[] content = System.IO.File.ReadAllLines(Application.StartupPath + "\\" + "TweakMe!.settings");
 
                     AutoUpdateCheck = int.Parse(content[0].Replace("AutoUpdateCheck=", null).Trim(), CultureInfo.InvariantCulture);
                     RestorePointCreation = int.Parse(content[1].Replace("RestorePointCreation=", null).Trim(), CultureInfo.InvariantCulture);

@@ -59,7 +59,7 @@ namespace WindowsDynamicRegistryTweaker
                         if (tweakline.Length > 12)
                         {
                             if ((tweakline[1].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true ||
-                                tweakline[1].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true) && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1].ToString(CultureInfo.InvariantCulture))
+                                tweakline[1].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true) && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1])
                             {
                                 compatibleTweaks++;
                                 TreeNode linknode = new TreeNode();
@@ -71,8 +71,7 @@ namespace WindowsDynamicRegistryTweaker
                                     int valueCount = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
                                     for (int k = 0; k < valueCount; k++)
                                     {
-                                        object o;
-                                        o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
+                                        object o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
                                         if (o != null && o.ToString() == "System.Byte[]")
                                         {
                                             byte[] storedBytes = (byte[])o;
@@ -155,7 +154,7 @@ namespace WindowsDynamicRegistryTweaker
                         {
                             if (tweakline[0].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true || tweakline[0].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true)
                             {
-                                if (tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1].ToString(CultureInfo.InvariantCulture))
+                                if (tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1])
                                 {
                                     compatibleTweaks++;
 
@@ -188,8 +187,7 @@ namespace WindowsDynamicRegistryTweaker
                                     try
                                     {
                                         bool checkedTheTweak = true;
-                                        object o;
-                                        o = Registry.GetValue((tweakline[2]), tweakline[3], 99);
+                                        object o = Registry.GetValue((tweakline[2]), tweakline[3], 99);
                                         if (o != null)
                                         {
                                             if (o.ToString() == "System.Byte[]")
@@ -394,7 +392,7 @@ namespace WindowsDynamicRegistryTweaker
                         if (tweakline.Length > 12)
                         {
                             if (tweakline[1].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true
-                                    && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1].ToString(CultureInfo.InvariantCulture))
+                                    && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1])
                             {
                                 compatibleTweaks++;
                                 TreeNode linknode = new TreeNode();
@@ -406,8 +404,7 @@ namespace WindowsDynamicRegistryTweaker
                                     int valueCount = Int32.Parse(tweakline[0], CultureInfo.InvariantCulture);
                                     for (int k = 0; k < valueCount; k++)
                                     {
-                                        object o;
-                                        o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
+                                        object o = Registry.GetValue((tweakline[3 + 5 * k]), tweakline[4 + 5 * k], 99);
                                         if (o != null && o.ToString() == "System.Byte[]")
                                         {
                                             byte[] storedBytes = (byte[])o;
@@ -489,7 +486,7 @@ namespace WindowsDynamicRegistryTweaker
                         else
                         {
                             if (tweakline[0].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true
-                                    && tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1].ToString(CultureInfo.InvariantCulture))
+                                    && tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1])
                             {
                                 {
 
@@ -524,8 +521,7 @@ namespace WindowsDynamicRegistryTweaker
                                     try
                                     {
                                         bool checkedTheTweak = true;
-                                        object o;
-                                        o = Registry.GetValue((tweakline[2]), tweakline[3], 99);
+                                        object o = Registry.GetValue((tweakline[2]), tweakline[3], 99);
                                         if (o != null)
                                         {
                                             if (o.ToString() == "System.Byte[]")
@@ -722,8 +718,7 @@ namespace WindowsDynamicRegistryTweaker
                                 string text = descriptionHelp[8];
                                 int counterHelp = 0;
                                 int indexLast = 0;
-                                int index = 0;
-                                index = text.IndexOf("(newline)", 0);
+                                int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
@@ -744,8 +739,7 @@ namespace WindowsDynamicRegistryTweaker
                                 string text = (descriptionHelp[10]);
                                 int counterHelp = 0;
                                 int indexLast = 0;
-                                int index = 0;
-                                index = text.IndexOf("(newline)", 0);
+                                int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
@@ -767,8 +761,7 @@ namespace WindowsDynamicRegistryTweaker
                                 string text = descriptionHelp[9 + ((counter - 1) * 5)];
                                 int counterHelp = 0;
                                 int indexLast = 0;
-                                int index = 0;
-                                index = text.IndexOf("(newline)", 0);
+                                int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
@@ -792,8 +785,7 @@ namespace WindowsDynamicRegistryTweaker
                                 string text = (descriptionHelp[11 + ((counter - 1) * 5)]);
                                 int counterHelp = 0;
                                 int indexLast = 0;
-                                int index = 0;
-                                index = text.IndexOf("(newline)", 0);
+                                int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
@@ -1006,49 +998,46 @@ namespace WindowsDynamicRegistryTweaker
         private static String GetFlexFilesize(long fileLength)
         {
 
-            // assign the paramater to another variable
-            long fileL = fileLength;
-
             // A file has less than 1024 bytes
             // return with some simple math the filesize
             // and pass the right byte name next to it
-            if (fileL < 1024)
+            if (fileLength < 1024)
             {
 
-                return fileL.ToString(CultureInfo.InvariantCulture) + " B";
+                return fileLength.ToString(CultureInfo.InvariantCulture) + " B";
             }
 
 
             // A file has at least 1024 bytes and is less than
             // ((1024 * 1024) Bytes) then go ahead and do the math
             // for Kilobytes
-            else if (1024 <= fileL && fileL < Math.Pow(1024, 2))
+            else if (1024 <= fileLength && fileLength < Math.Pow(1024, 2))
             {
 
-                double calFileL = Math.Round((fileL / Math.Pow(1024, 1)), 2);
+                double roundedSize = Math.Round((fileLength / Math.Pow(1024, 1)), 2);
 
-                return calFileL.ToString(CultureInfo.InvariantCulture) + " KB";
+                return roundedSize.ToString(CultureInfo.InvariantCulture) + " KB";
             }
 
             // A file has at least 1048576 Bytes ((1024 * 1024) Bytes)
             // and is less than 1073741824 Bytes (1024 * 1024 * 1024)
             // Megabytes
-            else if (Math.Pow(1024, 2) <= fileL && fileL < Math.Pow(1024, 3))
+            else if (Math.Pow(1024, 2) <= fileLength && fileLength < Math.Pow(1024, 3))
             {
 
-                double calFileL = Math.Round((fileL / Math.Pow(1024, 2)), 2);
+                double roundedSize = Math.Round((fileLength / Math.Pow(1024, 2)), 2);
 
-                return calFileL.ToString(CultureInfo.InvariantCulture) + " MB";
+                return roundedSize.ToString(CultureInfo.InvariantCulture) + " MB";
 
             }
 
             // A file has at least 1024 MB
             // and is less than (1024 * 1024 * 1024 * 1024) Bytes
             // Gigabytes
-            else if (Math.Pow(1024, 3) <= fileL && fileL < Math.Pow(1024, 4))
+            else if (Math.Pow(1024, 3) <= fileLength && fileLength < Math.Pow(1024, 4))
             {
 
-                return Math.Round((fileL / Math.Pow(1024, 3)), 2).ToString(CultureInfo.InvariantCulture) + " GB";
+                return Math.Round((fileLength / Math.Pow(1024, 3)), 2).ToString(CultureInfo.InvariantCulture) + " GB";
 
             }
 

@@ -18,8 +18,8 @@ namespace WindowsDynamicRegistryTweaker
             {
                 if (!reload)
                 {
-                    this.Text = AssemblyTitle + " " + AssemblyVersion.ToString(CultureInfo.InvariantCulture);
-                    Log("Loading: " + AssemblyTitle + " Version: " + AssemblyVersion.ToString(CultureInfo.InvariantCulture));
+                    this.Text = AssemblyTitle + " " + AssemblyVersion;
+                    Log("Loading: " + AssemblyTitle + " Version: " + AssemblyVersion);
 
                     #region Set the language for the GUI
                     String lang = System.Globalization.CultureInfo.InstalledUICulture.ToString();
@@ -66,7 +66,7 @@ namespace WindowsDynamicRegistryTweaker
                             gotAdminRights = false;
                         }
 
-                        bool gotRights = gotAdminRights ? true : gotElevated;
+                        bool gotRights = gotAdminRights || gotElevated;
 
                         if (!gotRights && !isEnabled)
                         {
@@ -188,8 +188,8 @@ namespace WindowsDynamicRegistryTweaker
 
                         sSDOptimizationToolStripMenuItem.Text = "&SSD Optimierung";
 
-                        pBigButtonStartup.BackgroundImage = WindowsDynamicRegistryTweaker.Properties.Resources.big_btn_autostart_normal;
-                        pBigButtonContext.BackgroundImage = WindowsDynamicRegistryTweaker.Properties.Resources.big_btn_kontextmenue_normal;
+                        pBigButtonStartup.BackgroundImage = Resources.big_btn_autostart_normal;
+                        pBigButtonContext.BackgroundImage = Resources.big_btn_kontextmenue_normal;
 
                         g_Fix_ScanSysFiles.Text = "Systemdateien";
                         g_Fix_BootDefrag.Text = "Bootdefragmentierung";
