@@ -21,8 +21,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
                 
                 string AntivirLogFilesLocation = partitionRoot + "\\ProgramData\\Avira\\AntiVir Desktop\\LOGFILES";
                 if (Directory.Exists(AntivirLogFilesLocation))
@@ -65,8 +65,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
            
                 string AntivirReportFilesLocation = partitionRoot + "\\ProgramData\\Avira\\AntiVir Desktop\\REPORTS";
 
@@ -110,8 +110,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
 
 
                 string AntivirTempFilesLocation = partitionRoot + "ProgramData\\Avira\\AntiVir Desktop\\TEMP";
@@ -158,8 +158,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
 
                 string DVDShrinkAnalysisResultsLocation = partitionRoot + "\\ProgramData\\DVD Shrink";
                 if (Directory.Exists(DVDShrinkAnalysisResultsLocation))
@@ -204,8 +204,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
 
                 string vantageCacheLocation = partitionRoot + "\\ProgramData\\Futuremark\\3DMark Vantage";
                 if (Directory.Exists(vantageCacheLocation))
@@ -250,8 +250,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long bytes = 0;
-                string windowsPartition = System.Environment.GetEnvironmentVariable("windir");
-                string partitionRoot = Path.GetPathRoot(windowsPartition);
+                string windowsFolder = System.Environment.GetEnvironmentVariable("windir");
+                string partitionRoot = Path.GetPathRoot(windowsFolder);
 
                 string AdAwareLogFilesLocation = partitionRoot + "\\ProgramData\\Lavasoft\\Ad-Aware\\Logs";
                 if (Directory.Exists(AdAwareLogFilesLocation))

@@ -939,8 +939,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long folderBytes = 0;
-                string systemVar = Environment.GetEnvironmentVariable("windir");
-                string driveLetter = Path.GetPathRoot(systemVar);
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string driveLetter = Path.GetPathRoot(windowsFolder);
                 string appleCache = driveLetter + @"\ProgramData\Apple\Installer Cache";
                 if (Directory.Exists(appleCache))
                 {

@@ -14,8 +14,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string windowsTemp = sourcePath + "\\" + "Temp";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string windowsTemp = windowsFolder + "\\" + "Temp";
                 if (Directory.Exists(windowsTemp))
                 {
                     try
@@ -59,8 +59,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string folder = sourcePath + "\\" + "Logs";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string folder = windowsFolder + "\\" + "Logs";
                 if (Directory.Exists(folder))
                 {
                     try
@@ -104,8 +104,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string folder = sourcePath + "\\" + "Prefetch";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string folder = windowsFolder + "\\" + "Prefetch";
                 if (Directory.Exists(folder))
                 {
                     try
@@ -149,8 +149,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string folder = sourcePath + "\\" + "Downloaded Program Files";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string folder = windowsFolder + "\\" + "Downloaded Program Files";
                 if (Directory.Exists(folder))
                 {
                     try
@@ -194,8 +194,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string folder = sourcePath + "\\" + "Downloaded Installations";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string folder = windowsFolder + "\\" + "Downloaded Installations";
                 if (Directory.Exists(folder))
                 {
                     try
@@ -239,8 +239,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                var rootPath = Path.GetPathRoot(sourcePath);
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                var rootPath = Path.GetPathRoot(windowsFolder);
                 string folder = rootPath + "\\ATI";
                 if (Directory.Exists(folder))
                 {
@@ -285,8 +285,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                var rootPath = Path.GetPathRoot(sourcePath);
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                var rootPath = Path.GetPathRoot(windowsFolder);
                 string folder = rootPath + "\\NVIDIA";
                 if (Directory.Exists(folder))
                 {
@@ -346,8 +346,8 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
                 long fileSizes = 0;
-                string sourcePath = Environment.GetEnvironmentVariable("windir");
-                string folder = sourcePath + "\\SoftwareDistribution";
+                string windowsFolder = Environment.GetEnvironmentVariable("windir");
+                string folder = windowsFolder + "\\SoftwareDistribution";
                 if (Directory.Exists(folder))
                 {
                     try

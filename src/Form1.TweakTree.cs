@@ -21,45 +21,45 @@ namespace WindowsDynamicRegistryTweaker
                 tweaksStatusOnLoad = new int[tweaks.Length];
                 int compatibleTweaks = 0;
                 tvTweaks.Nodes.Clear();
-                string[] categoriesHelp;
+                string[] categoriesWithIndex;
 
 
 
                 if (OS == 1)
                 {
-                    categoriesHelp = new string[categories.Length - 2];
+                    categoriesWithIndex = new string[categories.Length - 2];
                     int count = 0;
                     for (int i = 0; i < categories.Length; i++)
                     {
                         if (categories[i] != "User Account Control" && categories[i] != "Benutzerkontensteuerung"
                             && categories[i] != "Aero")
                         {
-                            categoriesHelp[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
+                            categoriesWithIndex[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
                             count++;
                         }
                     }
                 }
                 else
                 {
-                    categoriesHelp = new string[categories.Length];
+                    categoriesWithIndex = new string[categories.Length];
                     for (int i = 0; i < categories.Length; i++)
                     {
-                        categoriesHelp[i] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
+                        categoriesWithIndex[i] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
                     }
                 }
 
 
 
-                for (int i = 0; i < categoriesHelp.Length; i++)
+                for (int i = 0; i < categoriesWithIndex.Length; i++)
                 {
-                    TreeNode node = new TreeNode(categoriesHelp[i].Split(";".ToCharArray())[0]);
+                    TreeNode node = new TreeNode(categoriesWithIndex[i].Split(";".ToCharArray())[0]);
                     for (int j = 0; j < tweaks.Length; j++)
                     {
                         string[] tweakline = tweaks[j].Split(";".ToCharArray());
                         if (tweakline.Length > 12)
                         {
                             if ((tweakline[1].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true ||
-                                tweakline[1].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true) && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1])
+                                tweakline[1].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true) && tweakline[2] == categoriesWithIndex[i].Split(";".ToCharArray())[1])
                             {
                                 compatibleTweaks++;
                                 TreeNode linknode = new TreeNode();
@@ -154,7 +154,7 @@ namespace WindowsDynamicRegistryTweaker
                         {
                             if (tweakline[0].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true || tweakline[0].Contains(secondOS.ToString(CultureInfo.InvariantCulture)) == true)
                             {
-                                if (tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1])
+                                if (tweakline[1] == categoriesWithIndex[i].Split(";".ToCharArray())[1])
                                 {
                                     compatibleTweaks++;
 
@@ -334,19 +334,19 @@ namespace WindowsDynamicRegistryTweaker
                 tweaksStatusOnLoad = new int[tweaks.Length];
                 int compatibleTweaks = 0;
                 tvTweaks.Nodes.Clear();
-                string[] categoriesHelp;
+                string[] categoriesWithIndex;
 
 
                 if (OS == 1)
                 {
-                    categoriesHelp = new string[categories.Length - 3];
+                    categoriesWithIndex = new string[categories.Length - 3];
                     int count = 0;
                     for (int i = 0; i < categories.Length; i++)
                     {
                         if (categories[i] != "User Account Control" && categories[i] != "Benutzerkontensteuerung"
                             && categories[i] != "Aero" && categories[i] != "Modern UI")
                         {
-                            categoriesHelp[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
+                            categoriesWithIndex[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
                             count++;
                         }
                     }
@@ -355,11 +355,11 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     if (isWindows8 == false)
                     {
-                        categoriesHelp = new string[categories.Length - 1];
+                        categoriesWithIndex = new string[categories.Length - 1];
                     }
                     else
                     {
-                        categoriesHelp = new string[categories.Length];
+                        categoriesWithIndex = new string[categories.Length];
                     }
                     int count = 0;
                     for (int i = 0; i < categories.Length; i++)
@@ -369,13 +369,13 @@ namespace WindowsDynamicRegistryTweaker
                             if (categories[i] != "Modern UI")
                             {
 
-                                categoriesHelp[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
+                                categoriesWithIndex[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
                                 count++;
                             }
                         }
                         else
                         {
-                            categoriesHelp[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
+                            categoriesWithIndex[count] = categories[i] + ";" + i.ToString(CultureInfo.InvariantCulture);
                             count++;
                         }
                     }
@@ -383,16 +383,16 @@ namespace WindowsDynamicRegistryTweaker
 
 
 
-                for (int i = 0; i < categoriesHelp.Length; i++)
+                for (int i = 0; i < categoriesWithIndex.Length; i++)
                 {
-                    TreeNode node = new TreeNode(categoriesHelp[i].Split(";".ToCharArray())[0]);
+                    TreeNode node = new TreeNode(categoriesWithIndex[i].Split(";".ToCharArray())[0]);
                     for (int j = 0; j < tweaks.Length; j++)
                     {
                         string[] tweakline = tweaks[j].Split(";".ToCharArray());
                         if (tweakline.Length > 12)
                         {
                             if (tweakline[1].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true
-                                    && tweakline[2] == categoriesHelp[i].Split(";".ToCharArray())[1])
+                                    && tweakline[2] == categoriesWithIndex[i].Split(";".ToCharArray())[1])
                             {
                                 compatibleTweaks++;
                                 TreeNode linknode = new TreeNode();
@@ -486,7 +486,7 @@ namespace WindowsDynamicRegistryTweaker
                         else
                         {
                             if (tweakline[0].Contains(OS.ToString(CultureInfo.InvariantCulture)) == true
-                                    && tweakline[1] == categoriesHelp[i].Split(";".ToCharArray())[1])
+                                    && tweakline[1] == categoriesWithIndex[i].Split(";".ToCharArray())[1])
                             {
                                 {
 
@@ -667,31 +667,31 @@ namespace WindowsDynamicRegistryTweaker
                 if (e.Node.Parent != null)
                 {
                     txtdescription.Text = null;
-                    string[] descriptionHelp = tweaks[int.Parse(tvTweaks.SelectedNode.Name, CultureInfo.InvariantCulture)].Split(";".ToCharArray());
-                    int counter = 0;
+                    string[] tweakline = tweaks[int.Parse(tvTweaks.SelectedNode.Name, CultureInfo.InvariantCulture)].Split(";".ToCharArray());
+                    int valueCount = 0;
                     if (!categories.Contains(tvTweaks.SelectedNode.Text))
                     {
-                        if (descriptionHelp.Length <= 12)
+                        if (tweakline.Length <= 12)
                         {
                             if (!german)
                             {
-                                txtdescription.Text = descriptionHelp[6] + System.Environment.NewLine + System.Environment.NewLine;
+                                txtdescription.Text = tweakline[6] + System.Environment.NewLine + System.Environment.NewLine;
                             }
                             else
                             {
-                                txtdescription.Text = (descriptionHelp[9]) + System.Environment.NewLine + System.Environment.NewLine;
+                                txtdescription.Text = (tweakline[9]) + System.Environment.NewLine + System.Environment.NewLine;
                             }
                         }
                         else
                         {
-                            counter = int.Parse(descriptionHelp[0], CultureInfo.InvariantCulture);
+                            valueCount = int.Parse(tweakline[0], CultureInfo.InvariantCulture);
                             if (!german)
                             {
-                                txtdescription.Text = (descriptionHelp[8 + ((counter - 1) * 5)]) + System.Environment.NewLine + System.Environment.NewLine;
+                                txtdescription.Text = (tweakline[8 + ((valueCount - 1) * 5)]) + System.Environment.NewLine + System.Environment.NewLine;
                             }
                             else
                             {
-                                txtdescription.Text = descriptionHelp[10 + ((counter - 1) * 5)] + System.Environment.NewLine + System.Environment.NewLine;
+                                txtdescription.Text = tweakline[10 + ((valueCount - 1) * 5)] + System.Environment.NewLine + System.Environment.NewLine;
                             }
 
 
@@ -709,71 +709,71 @@ namespace WindowsDynamicRegistryTweaker
                         }
 
                         txtdescription.SelectionColor = Color.Red;
-                        if (descriptionHelp.Length <= 12)
+                        if (tweakline.Length <= 12)
                         {
                             if (!german)
                             {
 
 
-                                string text = descriptionHelp[8];
-                                int counterHelp = 0;
+                                string text = tweakline[8];
+                                int newlineCount = 0;
                                 int indexLast = 0;
                                 int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
                                     {
-                                        counterHelp++;
+                                        newlineCount++;
                                         indexLast = index;
                                         index = text.IndexOf("(newline)", indexLast + 1);
                                     }
                                 }
                                 text = text.Replace("(newline)", System.Environment.NewLine);
                                 txtdescription.Text = txtdescription.Text + text;
-                                txtdescription.Select(txtdescription.Text.Length - (text.Length - counterHelp), text.Length - counterHelp);
+                                txtdescription.Select(txtdescription.Text.Length - (text.Length - newlineCount), text.Length - newlineCount);
                             }
                             else
                             {
 
 
-                                string text = (descriptionHelp[10]);
-                                int counterHelp = 0;
+                                string text = (tweakline[10]);
+                                int newlineCount = 0;
                                 int indexLast = 0;
                                 int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
                                     {
-                                        counterHelp++;
+                                        newlineCount++;
                                         indexLast = index;
                                         index = text.IndexOf("(newline)", indexLast + 1);
                                     }
                                 }
                                 text = text.Replace("(newline)", System.Environment.NewLine);
                                 txtdescription.Text = txtdescription.Text + text;
-                                txtdescription.Select(txtdescription.Text.Length - (text.Length - counterHelp), text.Length - counterHelp);
+                                txtdescription.Select(txtdescription.Text.Length - (text.Length - newlineCount), text.Length - newlineCount);
                             }
                         }
                         else
                         {
                             if (!german)
                             {
-                                string text = descriptionHelp[9 + ((counter - 1) * 5)];
-                                int counterHelp = 0;
+                                string text = tweakline[9 + ((valueCount - 1) * 5)];
+                                int newlineCount = 0;
                                 int indexLast = 0;
                                 int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
                                     {
-                                        counterHelp++;
+                                        newlineCount++;
                                         indexLast = index;
                                         index = text.IndexOf("(newline)", indexLast + 1);
                                     }
                                 }
                                 text = text.Replace("(newline)", System.Environment.NewLine);
                                 txtdescription.Text = txtdescription.Text + text;
-                                txtdescription.Select(txtdescription.Text.Length - (text.Length - counterHelp), text.Length - counterHelp);
+                                txtdescription.Select(txtdescription.Text.Length - (text.Length - newlineCount), text.Length - newlineCount);
 
 
                             }
@@ -782,22 +782,22 @@ namespace WindowsDynamicRegistryTweaker
 
 
 
-                                string text = (descriptionHelp[11 + ((counter - 1) * 5)]);
-                                int counterHelp = 0;
+                                string text = (tweakline[11 + ((valueCount - 1) * 5)]);
+                                int newlineCount = 0;
                                 int indexLast = 0;
                                 int index = text.IndexOf("(newline)", 0);
                                 if (index > 0)
                                 {
                                     while (index > indexLast)
                                     {
-                                        counterHelp++;
+                                        newlineCount++;
                                         indexLast = index;
                                         index = text.IndexOf("(newline)", indexLast + 1);
                                     }
                                 }
                                 text = text.Replace("(newline)", System.Environment.NewLine);
                                 txtdescription.Text = txtdescription.Text + text;
-                                txtdescription.Select(txtdescription.Text.Length - (text.Length - counterHelp), text.Length - counterHelp);
+                                txtdescription.Select(txtdescription.Text.Length - (text.Length - newlineCount), text.Length - newlineCount);
 
                             }
 

@@ -68,18 +68,18 @@ namespace WindowsDynamicRegistryTweaker
                                         File.Delete(files[j]);
                                         cleanedBytes = cleanedBytes + deletedByteCount;
                                     }
-                                    catch (Exception e4)
+                                    catch (Exception ex)
                                     {
-                                        Log("Error: " + e4.Message);
+                                        Log("Error: " + ex.Message);
                                     }
                                 }
                                 else
                                     cleanedBytes = cleanedBytes + deletedByteCount;
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -100,9 +100,9 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -173,18 +173,18 @@ namespace WindowsDynamicRegistryTweaker
                                             File.Delete(files[j]);
                                             cleanedBytes = cleanedBytes + deletedByteCount;
                                         }
-                                        catch (Exception e4)
+                                        catch (Exception ex)
                                         {
-                                            Log("Error: " + e4.Message);
+                                            Log("Error: " + ex.Message);
                                         }
                                     }
                                     else
                                         cleanedBytes = cleanedBytes + deletedByteCount;
                                 }
                             }
-                            catch (Exception e3)
+                            catch (Exception ex)
                             {
-                                Log("Error: " + e3.Message);
+                                Log("Error: " + ex.Message);
                             }
                         }
                     }
@@ -206,9 +206,9 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -225,45 +225,45 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\ComDlg32\\OpenSavePidlMRU");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
 
                     try
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\ComDlg32\\LastVisitedPidlMRU");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
 
                     try
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\ComDlg32\\LastVisitedPidlMRULegacy");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
 
                     try
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\ComDlg32\\CIDSizeMRU");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
 
                     try
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\ComDlg32\\FirstFolder");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
                 }
 
@@ -280,9 +280,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -299,9 +299,9 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Applets\\Regedit", true).DeleteValue("LastKey");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
                 }
 
@@ -318,9 +318,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -337,9 +337,9 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\MediaPlayer\\Player\\RecentFileList");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
                 }
 
@@ -356,9 +356,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -375,9 +375,9 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         Registry.CurrentUser.DeleteSubKeyTree("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Wallpaper\\MRU");
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        Log(e2.Message);
+                        Log(ex.Message);
                     }
                 }
 
@@ -394,9 +394,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -451,9 +451,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -514,18 +514,18 @@ namespace WindowsDynamicRegistryTweaker
                                         File.Delete(files[j]);
                                         cleanedBytes = cleanedBytes + deletedByteCount;
                                     }
-                                    catch (Exception e4)
+                                    catch (Exception ex)
                                     {
-                                        Log("Error: " + e4.Message);
+                                        Log("Error: " + ex.Message);
                                     }
                                 }
                                 else
                                     cleanedBytes = cleanedBytes + deletedByteCount;
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -546,9 +546,9 @@ namespace WindowsDynamicRegistryTweaker
                 }
 
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -612,9 +612,9 @@ namespace WindowsDynamicRegistryTweaker
                                             File.Delete(files[j]);
                                             cleanedBytes = cleanedBytes + deletedByteCount;
                                         }
-                                        catch (Exception e4)
+                                        catch (Exception ex)
                                         {
-                                            Log("Error: " + e4.Message);
+                                            Log("Error: " + ex.Message);
                                         }
                                     }
                                     else
@@ -622,9 +622,9 @@ namespace WindowsDynamicRegistryTweaker
                                 }
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -659,9 +659,9 @@ namespace WindowsDynamicRegistryTweaker
                                             File.Delete(files[j]);
                                             cleanedBytes = cleanedBytes + deletedByteCount;
                                         }
-                                        catch (Exception e4)
+                                        catch (Exception ex)
                                         {
-                                            Log("Error: " + e4.Message);
+                                            Log("Error: " + ex.Message);
                                         }
                                     }
                                     else
@@ -669,9 +669,9 @@ namespace WindowsDynamicRegistryTweaker
                                 }
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -691,9 +691,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
 
@@ -757,9 +757,9 @@ namespace WindowsDynamicRegistryTweaker
                                             File.Delete(files[j]);
                                             cleanedBytes = cleanedBytes + deletedByteCount;
                                         }
-                                        catch (Exception e4)
+                                        catch (Exception ex)
                                         {
-                                            Log("Error: " + e4.Message);
+                                            Log("Error: " + ex.Message);
                                         }
                                     }
                                     else
@@ -767,9 +767,9 @@ namespace WindowsDynamicRegistryTweaker
                                 }
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -804,9 +804,9 @@ namespace WindowsDynamicRegistryTweaker
                                             File.Delete(files[j]);
                                             cleanedBytes = cleanedBytes + deletedByteCount;
                                         }
-                                        catch (Exception e4)
+                                        catch (Exception ex)
                                         {
-                                            Log("Error: " + e4.Message);
+                                            Log("Error: " + ex.Message);
                                         }
                                     }
                                     else
@@ -814,9 +814,9 @@ namespace WindowsDynamicRegistryTweaker
                                 }
                             }
                         }
-                        catch (Exception e3)
+                        catch (Exception ex)
                         {
-                            Log("Error: " + e3.Message);
+                            Log("Error: " + ex.Message);
                         }
                     }
                 }
@@ -836,9 +836,9 @@ namespace WindowsDynamicRegistryTweaker
                         Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [" + GetFlexFilesize(cleanedSize) + "]"; }));
                 }
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log(e2.Message);
+                Log(ex.Message);
             }
         }
     }
