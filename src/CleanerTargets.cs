@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -82,6 +83,20 @@ namespace WindowsDynamicRegistryTweaker
         }
 
         /// <summary>
+        /// the files in the folder and all its subfolders; a subfolder that denies access is logged and left out
+        /// </summary>
+        private string[] GetAccessibleFiles(string folder)
+        {
+            List<string> files = new List<string>(Directory.GetFiles(folder));
+            foreach (string subfolder in Directory.GetDirectories(folder))
+            {
+                try { files.AddRange(GetAccessibleFiles(subfolder)); }
+                catch (UnauthorizedAccessException ex) { Log("Error: " + ex.Message); }
+            }
+            return files.ToArray();
+        }
+
+        /// <summary>
         /// deletes the files in the folders of a cleaner item (or only adds up their size) and writes the size into its line
         /// </summary>
         private void ClearFolders(int index, ref long cleanedBytes, bool analyze, string itemName, params string[] folders)
@@ -95,7 +110,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(folder);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
                                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -108,7 +123,7 @@ namespace WindowsDynamicRegistryTweaker
                                         System.IO.File.Delete(files[counter]);
                                         cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
-                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                                 }
                                 else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }

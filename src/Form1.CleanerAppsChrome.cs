@@ -29,7 +29,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] antivirLogfiles = Directory.GetFiles(AntivirLogFilesLocation, "*", SearchOption.AllDirectories);
+                        string[] antivirLogfiles = GetAccessibleFiles(AntivirLogFilesLocation);
                         for (int i = 0; i < antivirLogfiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(antivirLogfiles[i]);
@@ -38,7 +38,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(antivirLogfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -74,7 +74,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] antivirReportfiles = Directory.GetFiles(AntivirReportFilesLocation, "*", SearchOption.AllDirectories);
+                        string[] antivirReportfiles = GetAccessibleFiles(AntivirReportFilesLocation);
                         for (int i = 0; i < antivirReportfiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(antivirReportfiles[i]);
@@ -83,7 +83,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(antivirReportfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -120,7 +120,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] antivirTempFiles = Directory.GetFiles(AntivirTempFilesLocation, "*", SearchOption.AllDirectories);
+                        string[] antivirTempFiles = GetAccessibleFiles(AntivirTempFilesLocation);
                         for (int i = 0; i < antivirTempFiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(antivirTempFiles[i]);
@@ -129,7 +129,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(antivirTempFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -166,7 +166,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] DVDShrinkAnalysisResultsFiles = Directory.GetFiles(DVDShrinkAnalysisResultsLocation, "*", SearchOption.AllDirectories);
+                        string[] DVDShrinkAnalysisResultsFiles = GetAccessibleFiles(DVDShrinkAnalysisResultsLocation);
                         for (int i = 0; i < DVDShrinkAnalysisResultsFiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(DVDShrinkAnalysisResultsFiles[i]);
@@ -175,7 +175,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(DVDShrinkAnalysisResultsFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -212,7 +212,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] vantageCacheFiles = Directory.GetFiles(vantageCacheLocation, "*", SearchOption.AllDirectories);
+                        string[] vantageCacheFiles = GetAccessibleFiles(vantageCacheLocation);
                         for (int i = 0; i < vantageCacheFiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(vantageCacheFiles[i]);
@@ -221,7 +221,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(vantageCacheFiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -258,7 +258,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] adawareLogfiles = Directory.GetFiles(AdAwareLogFilesLocation, "*", SearchOption.AllDirectories);
+                        string[] adawareLogfiles = GetAccessibleFiles(AdAwareLogFilesLocation);
                         for (int i = 0; i < adawareLogfiles.Length; i++)
                         {
                             FileInfo fi = new FileInfo(adawareLogfiles[i]);
@@ -267,7 +267,7 @@ namespace WindowsDynamicRegistryTweaker
                             if (!analyze)
                             {
                                 try { File.Delete(adawareLogfiles[i]); cleanedBytes += fileSizeToBeCleaned; }
-                                catch (Exception er) { Log("Error: " + er.Message); }
+                                catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                             }
                             else cleanedBytes += fileSizeToBeCleaned;
                         }
@@ -319,7 +319,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeTempInternetFiles = Directory.GetFiles(chromeTempInternetFilesLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeTempInternetFiles = GetAccessibleFiles(chromeTempInternetFilesLocation);
                             for (int j = 0; j < chromeTempInternetFiles.Length; j++)
                             {
                                 FileInfo fi = new FileInfo(chromeTempInternetFiles[j]);
@@ -328,7 +328,7 @@ namespace WindowsDynamicRegistryTweaker
                                 if (!analyze)
                                 {
                                     try { File.Delete(chromeTempInternetFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                    catch (Exception er) { Log("Error: " + er.Message); }
+                                    catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                 }
                                 else cleanedBytes += fileSizeToBeCleaned;
                             }
@@ -382,7 +382,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("History") ||
@@ -395,7 +395,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }
@@ -412,7 +412,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("History"))
@@ -423,7 +423,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }
@@ -478,7 +478,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("Cookies"))
@@ -489,7 +489,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }
@@ -506,7 +506,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("Cookies"))
@@ -517,7 +517,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }
@@ -571,7 +571,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("Thumbnails"))
@@ -582,7 +582,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }
@@ -599,7 +599,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] chromeProfileFiles = Directory.GetFiles(chromeProfileLocation, "*", SearchOption.AllDirectories);
+                            string[] chromeProfileFiles = GetAccessibleFiles(chromeProfileLocation);
                             for (int j = 0; j < chromeProfileFiles.Length; j++)
                             {
                                 if (chromeProfileFiles[j].Contains("Thumbnails"))
@@ -610,7 +610,7 @@ namespace WindowsDynamicRegistryTweaker
                                     if (!analyze)
                                     {
                                         try { File.Delete(chromeProfileFiles[j]); cleanedBytes += fileSizeToBeCleaned; }
-                                        catch (Exception er) { Log("Error: " + er.Message); }
+                                        catch (Exception er) { Log("Error: " + er.Message); bytes -= fileSizeToBeCleaned; }
                                     }
                                     else cleanedBytes += fileSizeToBeCleaned;
                                 }

@@ -24,7 +24,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(historyFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -44,6 +44,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -100,7 +101,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        String[] files = Directory.GetFiles(updateCacheFolder, "*", SearchOption.AllDirectories);
+                        String[] files = GetAccessibleFiles(updateCacheFolder);
                         for (int i = 0; i < files.Length; i++)
                         {
                             FileInfo fi = new FileInfo(files[i]);
@@ -116,6 +117,7 @@ namespace WindowsDynamicRegistryTweaker
                                 catch (Exception exc)
                                 {
                                     Log("Error: " + exc.Message);
+                                    folderBytes -= deletedBytes;
                                     continue;
                                 }
                             }
@@ -177,7 +179,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(reportsFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(reportsFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -193,6 +195,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -283,7 +286,7 @@ namespace WindowsDynamicRegistryTweaker
                                 {
                                     continue;
                                 }
-                                String[] files = Directory.GetFiles(profile + "\\Cache", "*", SearchOption.AllDirectories);
+                                String[] files = GetAccessibleFiles(profile + "\\Cache");
                                 for (int i = 0; i < files.Length; i++)
                                 {
                                     FileInfo fi = new FileInfo(files[i]);
@@ -299,6 +302,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception exc)
                                         {
                                             Log("Error: " + exc.Message);
+                                            folderBytes -= deletedBytes;
                                             continue;
                                         }
                                     }
@@ -385,7 +389,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(updatesFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(updatesFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -401,6 +405,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -460,7 +465,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(recycleBin, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(recycleBin);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -476,6 +481,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -496,7 +502,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(recycler, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(recycler);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -512,6 +518,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -574,7 +581,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(tempInternetFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(tempInternetFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -590,6 +597,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -616,7 +624,7 @@ namespace WindowsDynamicRegistryTweaker
                         {
                             try
                             {
-                                String[] files2 = Directory.GetFiles(tempInternetFolder2, "*", SearchOption.AllDirectories);
+                                String[] files2 = GetAccessibleFiles(tempInternetFolder2);
                                 for (int u = 0; u < files2.Length; u++)
                                 {
                                     FileInfo fi2 = new FileInfo(files2[u]);
@@ -632,6 +640,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception exc)
                                         {
                                             Log("Error: " + exc.Message);
+                                            folderBytes -= deletedBytes;
                                             continue;
                                         }
                                     }
@@ -721,7 +730,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(historyFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -737,6 +746,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -832,7 +842,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(cookiesFolder, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(cookiesFolder);
                             for (int i = 0; i < files.Length; i++)
                             {
                                 FileInfo fi = new FileInfo(files[i]);
@@ -848,6 +858,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -873,7 +884,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files2 = Directory.GetFiles(cookiesFolder2, "*", SearchOption.AllDirectories);
+                            String[] files2 = GetAccessibleFiles(cookiesFolder2);
                             for (int i = 0; i < files2.Length; i++)
                             {
                                 FileInfo fi2 = new FileInfo(files2[i]);
@@ -889,6 +900,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception exc)
                                     {
                                         Log("Error: " + exc.Message);
+                                        folderBytes -= deletedBytes;
                                         continue;
                                     }
                                 }
@@ -946,7 +958,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        String[] files = Directory.GetFiles(appleCache, "*", SearchOption.AllDirectories);
+                        String[] files = GetAccessibleFiles(appleCache);
                         for (int i = 0; i < files.Length; i++)
                         {
                             FileInfo fi = new FileInfo(files[i]);
@@ -962,6 +974,7 @@ namespace WindowsDynamicRegistryTweaker
                                 catch (Exception exc)
                                 {
                                     Log("Error: " + exc.Message);
+                                    folderBytes -= deletedBytes;
                                     continue;
                                 }
                             }
@@ -981,7 +994,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        String[] files = Directory.GetFiles(appleCache2, "*", SearchOption.AllDirectories);
+                        String[] files = GetAccessibleFiles(appleCache2);
                         for (int i = 0; i < files.Length; i++)
                         {
                             FileInfo fi = new FileInfo(files[i]);
@@ -997,6 +1010,7 @@ namespace WindowsDynamicRegistryTweaker
                                 catch (Exception exc)
                                 {
                                     Log("Error: " + exc.Message);
+                                    folderBytes -= deletedBytes;
                                     continue;
                                 }
                             }

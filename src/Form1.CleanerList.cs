@@ -46,7 +46,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(userFilesPath);
                             for (int j = 0; j < files.Length; j++)
                             {
                                 if (files[j].Contains("Thumbnails"))
@@ -64,6 +64,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= length;
                                         }
                                     }
                                     else
@@ -89,7 +90,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            String[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            String[] files = GetAccessibleFiles(userFilesPath);
                             for (int j = 0; j < files.Length; j++)
                             {
                                 if (files[j].Contains("Thumbnails"))
@@ -107,6 +108,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= length;
                                         }
                                     }
                                     else

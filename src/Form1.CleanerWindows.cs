@@ -20,7 +20,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(windowsTemp, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(windowsTemp);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -33,7 +33,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -65,7 +65,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -78,7 +78,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -110,7 +110,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -123,7 +123,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -155,7 +155,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -168,7 +168,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -200,7 +200,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -213,7 +213,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -246,7 +246,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -259,7 +259,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -292,7 +292,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -305,7 +305,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -352,7 +352,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(folder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -365,7 +365,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -406,7 +406,8 @@ namespace WindowsDynamicRegistryTweaker
             try
             {
                 RegistryKey VS2008Key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\VisualStudio\9.0\");
-                string[] VSKeys = VS2008Key.GetSubKeyNames();
+                string[] VSKeys = VS2008Key != null ? VS2008Key.GetSubKeyNames() : new string[0];
+                if (VS2008Key != null) { VS2008Key.Close(); }
                 if (VSKeys.Contains("FileMRUList"))
                 {
                     if (!analyze) { Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\VisualStudio\9.0\FileMRUList"); }
@@ -423,8 +424,9 @@ namespace WindowsDynamicRegistryTweaker
                     else { Invoke(new MethodInvoker(delegate { lCleaner.Items[index].SubItems[1].Text = " - [N/A]"; })); }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log(ex.Message);
             }
         }
 
@@ -444,7 +446,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(folder);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
                                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -457,7 +459,7 @@ namespace WindowsDynamicRegistryTweaker
                                         System.IO.File.Delete(files[counter]);
                                         cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
-                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                                 }
                                 else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
@@ -472,7 +474,7 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     try
                     {
-                        string[] files = Directory.GetFiles(historyFolder, "*", SearchOption.AllDirectories);
+                        string[] files = GetAccessibleFiles(historyFolder);
                         for (int counter = 0; counter < files.Length; counter++)
                         {
                             System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -485,7 +487,7 @@ namespace WindowsDynamicRegistryTweaker
                                     System.IO.File.Delete(files[counter]);
                                     cleanedBytes = cleanedBytes + byteSizeDeleted;
                                 }
-                                catch (Exception ex) { Log("Error: " + ex.Message); }
+                                catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                             }
                             else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                         }
@@ -495,16 +497,15 @@ namespace WindowsDynamicRegistryTweaker
 
                 string usersRoot = Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH").Replace(@"\" + Environment.UserName, "");
                 string[] users = Directory.GetDirectories(usersRoot);
-                string[] historyParts = historyFolder.Split(@"\".ToCharArray()); string historyName = historyParts[historyParts.Length - 1];
-                string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); appDataParts = localAppData.Split(@"\".ToCharArray()); string appDataName = appDataParts[appDataParts.Length - 2];
                 for (int i = 0; i < users.Length; i++)
                 {
-                    string userHistoryFolder = users[i] + @"\" + appDataName + @"\" + historyName;
-                    if (Directory.Exists(userHistoryFolder))
+                    // the same History folder in every other user's profile
+                    string userHistoryFolder = historyFolder.Replace(Environment.GetEnvironmentVariable("HOMEDRIVE") + Environment.GetEnvironmentVariable("HOMEPATH"), users[i]);
+                    if (Directory.Exists(userHistoryFolder) && userHistoryFolder != historyFolder)
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userHistoryFolder, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userHistoryFolder);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
                                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -517,7 +518,7 @@ namespace WindowsDynamicRegistryTweaker
                                         System.IO.File.Delete(files[counter]);
                                         cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
-                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                                 }
                                 else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
@@ -539,7 +540,10 @@ namespace WindowsDynamicRegistryTweaker
                         string[] UserKeys = Registry.Users.GetSubKeyNames();
                         foreach (string key in UserKeys)
                         {
-                            string[] SoftwareKeys = Registry.Users.OpenSubKey(key + @"\Software\Microsoft\Windows\CurrentVersion\Explorer").GetSubKeyNames();
+                            RegistryKey explorerKey = Registry.Users.OpenSubKey(key + @"\Software\Microsoft\Windows\CurrentVersion\Explorer");
+                            if (explorerKey == null) { continue; }
+                            string[] SoftwareKeys = explorerKey.GetSubKeyNames();
+                            explorerKey.Close();
                             if (SoftwareKeys.Contains("UserAssist"))
                             {
                                 Registry.Users.DeleteSubKeyTree(key + @"\Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist");
@@ -600,7 +604,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(folder);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
                                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -613,7 +617,7 @@ namespace WindowsDynamicRegistryTweaker
                                         System.IO.File.Delete(files[counter]);
                                         cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
-                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                                 }
                                 else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }
@@ -652,7 +656,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(folder);
                             for (int counter = 0; counter < files.Length; counter++)
                             {
                                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(files[counter]);
@@ -665,7 +669,7 @@ namespace WindowsDynamicRegistryTweaker
                                         System.IO.File.Delete(files[counter]);
                                         cleanedBytes = cleanedBytes + byteSizeDeleted;
                                     }
-                                    catch (Exception ex) { Log("Error: " + ex.Message); }
+                                    catch (Exception ex) { Log("Error: " + ex.Message); fileSizes -= byteSizeDeleted; }
                                 }
                                 else { cleanedBytes = cleanedBytes + byteSizeDeleted; }
                             }

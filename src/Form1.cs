@@ -52,7 +52,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -71,6 +71,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception ex)
                                     {
                                         Log("Error: " + ex.Message);
+                                        cleanedSize -= deletedByteCount;
                                     }
                                 }
                                 else
@@ -145,7 +146,7 @@ namespace WindowsDynamicRegistryTweaker
                                        "\\Opera\\Opera\\opcache",
                                        "\\Opera\\Opera\\temporary_downloads",
                                        "\\Opera\\Opera\\thumbnails",
-                                       "\\Local\\Opera\\Opera\\vps" };
+                                       "\\Opera\\Opera\\vps" };
 
                 for (int i = 0; i < users.Length; i++)
                 {
@@ -157,7 +158,7 @@ namespace WindowsDynamicRegistryTweaker
                         {
                             try
                             {
-                                string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                                string[] files = GetAccessibleFiles(userFilesPath);
 
                                 for (int j = 0; j < files.Length; j++)
                                 {
@@ -176,6 +177,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= deletedByteCount;
                                         }
                                     }
                                     else
@@ -498,7 +500,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -517,6 +519,7 @@ namespace WindowsDynamicRegistryTweaker
                                     catch (Exception ex)
                                     {
                                         Log("Error: " + ex.Message);
+                                        cleanedSize -= deletedByteCount;
                                     }
                                 }
                                 else
@@ -594,7 +597,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -615,6 +618,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= deletedByteCount;
                                         }
                                     }
                                     else
@@ -641,7 +645,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -662,6 +666,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= deletedByteCount;
                                         }
                                     }
                                     else
@@ -739,7 +744,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -760,6 +765,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= deletedByteCount;
                                         }
                                     }
                                     else
@@ -786,7 +792,7 @@ namespace WindowsDynamicRegistryTweaker
                     {
                         try
                         {
-                            string[] files = Directory.GetFiles(userFilesPath, "*", SearchOption.AllDirectories);
+                            string[] files = GetAccessibleFiles(userFilesPath);
 
                             for (int j = 0; j < files.Length; j++)
                             {
@@ -807,6 +813,7 @@ namespace WindowsDynamicRegistryTweaker
                                         catch (Exception ex)
                                         {
                                             Log("Error: " + ex.Message);
+                                            cleanedSize -= deletedByteCount;
                                         }
                                     }
                                     else

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using WindowsDynamicRegistryTweaker;
 using Xunit;
 
@@ -93,6 +94,33 @@ public class CleanerTests
         Run(form, "btnAnalyze");
         Assert.Equal("[200 B]", Item(list, "chromium", "Recent History").SubItems[1].Text);
         Assert.Equal("Garbage: 800 B", Window.Get<Label>(form, "lCleanSpace").Text);
+
+        // Opera's vps folder, and a Visual Studio 2008 that was never installed
+        Put(local + "/Opera/Opera/vps", 70);
+        CheckOnly(list, Item(list, "op", "Temporary Internet Files"), Item(list, "apps", "Visual Studio 2008 History"));
+        Run(form, "btnAnalyze");
+        Assert.Equal("[70 B]", Item(list, "op", "Temporary Internet Files").SubItems[1].Text);
+        Assert.Equal("[N/A]", Item(list, "apps", "Visual Studio 2008 History").SubItems[1].Text);
+
+        // a file that can't be deleted is not reported as cleaned
+        string locked = Put(Environment.GetEnvironmentVariable("windir") + "/Temp/locked", 30);
+        Process.Start("chattr", "+i \"" + locked + "\"").WaitForExit();
+        try
+        {
+            CheckOnly(list, Item(list, "win", "Temporary Windows Files"));
+            Run(form, "btnClean");
+            Assert.Equal(" - [100 B]", Item(list, "win", "Temporary Windows Files").SubItems[1].Text);
+        }
+        finally
+        {
+            Process.Start("chattr", "-i \"" + locked + "\"").WaitForExit();
+        }
+
+        // the users' UserAssist keys are looked for past a user key that has no Explorer key
+        Registry.SetValue(@"HKEY_USERS\S-1-5-21-7_Classes\Local Settings", "MuiCache", "1");
+        CheckOnly(list, Item(list, "win", "Recent History"));
+        Run(form, "btnClean");
+        Assert.DoesNotContain("Object reference", Window.Get<RichTextBox>(form, "rtbLog").Text);
         form.Close();
     }
 
