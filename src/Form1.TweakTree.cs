@@ -912,7 +912,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (tweak[7 + (5 * i)] == "4")
                         {
-                            Registry.SetValue((tweak[3 + (5 * i)]), tweak[4 + (5 * i)], data, RegistryValueKind.MultiString);
+                            Registry.SetValue((tweak[3 + (5 * i)]), tweak[4 + (5 * i)], new string[] { data }, RegistryValueKind.MultiString);
                         }
                         else if (tweak[7 + (5 * i)] == "5")
                         {
@@ -957,7 +957,7 @@ namespace WindowsDynamicRegistryTweaker
                     }
                     else if (tweak[7] == "4")
                     {
-                        Registry.SetValue((tweak[2]), tweak[3], data, RegistryValueKind.MultiString);
+                        Registry.SetValue((tweak[2]), tweak[3], new string[] { data }, RegistryValueKind.MultiString);
                     }
                     else if (tweak[7] == "5")
                     {

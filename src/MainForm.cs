@@ -79,6 +79,7 @@ namespace WindowsDynamicRegistryTweaker
                             process.StartInfo.UseShellExecute = true;
                             process.Start();
                             process.WaitForExit();
+                            process.Dispose();
                         }
                     }
                 }
@@ -102,6 +103,7 @@ namespace WindowsDynamicRegistryTweaker
                             process.StartInfo.UseShellExecute = true;
                             process.Start();
                             process.WaitForExit();
+                            process.Dispose();
                         }
                     }
                 }
@@ -577,6 +579,7 @@ namespace WindowsDynamicRegistryTweaker
             else if (OSid == 4)
             {
                 MessageBox.Show("Not available");
+                return;
             }
 
             bool errorLoadingProfile = false;

@@ -117,7 +117,9 @@ public class TweakTests
         form.Close();
 
         Form1 eight = Window.Start(4);
-        Assert.Contains("Not available", Window.Answer(() => Window.Click(Window.Get<Button>(eight, "btnLoadDefaultProfile")), DialogResult.OK));
+        said = Window.Answer(() => Window.Click(Window.Get<Button>(eight, "btnLoadDefaultProfile")), DialogResult.OK);
+        Assert.Contains("Not available", said);
+        Assert.DoesNotContain("Imported...", said);
         eight.Close();
     }
 
