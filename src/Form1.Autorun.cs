@@ -18,12 +18,15 @@ namespace WindowsDynamicRegistryTweaker
         {
             lvAutorunIsLoaded = false;
             lvAutorun.Items.Clear();
+            iAutorun.Images.Clear();
             Log("Loading Autorun");
 
             #region HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run
             try
             {
-                string[] names = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names) {
                     if (!String.IsNullOrEmpty(name))
                     {
@@ -51,7 +54,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
 
@@ -62,6 +65,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);
@@ -119,7 +123,9 @@ namespace WindowsDynamicRegistryTweaker
             #region HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Run
             try
             {
-                string[] names = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names) {
                     if (!String.IsNullOrEmpty(name))
                     {
@@ -147,7 +153,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if(value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
                         
@@ -158,6 +164,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);
@@ -215,7 +222,9 @@ namespace WindowsDynamicRegistryTweaker
             #region HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Run
             try
             {
-                string[] names = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names) {
                     if (!String.IsNullOrEmpty(name))
                     {
@@ -243,7 +252,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
 
@@ -254,6 +263,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);
@@ -311,7 +321,9 @@ namespace WindowsDynamicRegistryTweaker
             #region HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce
             try
             {
-                string[] names = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\RunOnce").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\RunOnce");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names)
                 {
                     if (!String.IsNullOrEmpty(name))
@@ -340,7 +352,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
 
@@ -351,6 +363,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);
@@ -408,7 +421,9 @@ namespace WindowsDynamicRegistryTweaker
             #region HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnce
             try
             {
-                string[] names = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\RunOnce").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\RunOnce");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names)
                 {
                     if (!String.IsNullOrEmpty(name))
@@ -437,7 +452,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
 
@@ -448,6 +463,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);
@@ -505,7 +521,9 @@ namespace WindowsDynamicRegistryTweaker
             #region HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnce
             try
             {
-                string[] names = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\RunOnce").GetValueNames();
+                RegistryKey runKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\RunOnce");
+                string[] names = runKey.GetValueNames();
+                runKey.Close();
                 foreach (string name in names)
                 {
                     if (!String.IsNullOrEmpty(name))
@@ -534,7 +552,7 @@ namespace WindowsDynamicRegistryTweaker
                         }
                         else if (value.Contains(" -"))
                         {
-                            try { value = value.Split('-')[0].TrimEnd(); }
+                            try { value = value.Split(new string[] { " -" }, StringSplitOptions.None)[0].TrimEnd(); }
                             catch (Exception) { }
                         }
 
@@ -545,6 +563,7 @@ namespace WindowsDynamicRegistryTweaker
                             Win32.SHGetFileInfo(value, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
                             iAutorun.Images.Add(myIcon);
+                            Win32.DestroyIcon(shinfo.hIcon);
                             lvi.ImageIndex = iAutorun.Images.Count - 1;
 
                             System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(value);

@@ -27,7 +27,9 @@ namespace WindowsDynamicRegistryTweaker
 
             try
             {
-                string[] keys = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\*\\shellex\\ContextMenuHandlers").GetSubKeyNames();
+                RegistryKey handlersKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\*\\shellex\\ContextMenuHandlers");
+                string[] keys = handlersKey.GetSubKeyNames();
+                handlersKey.Close();
                 DLLPath = null;
                 foreach (string name in keys)
                 {
@@ -189,7 +191,9 @@ namespace WindowsDynamicRegistryTweaker
 
             try
             {
-                string[] keys = Registry.LocalMachine.OpenSubKey("Software\\Classes\\Directory\\ShellEx\\ContextMenuHandlers").GetSubKeyNames();
+                RegistryKey handlersKey = Registry.LocalMachine.OpenSubKey("Software\\Classes\\Directory\\ShellEx\\ContextMenuHandlers");
+                string[] keys = handlersKey.GetSubKeyNames();
+                handlersKey.Close();
 
                 foreach (string name in keys)
                 {
@@ -324,7 +328,9 @@ namespace WindowsDynamicRegistryTweaker
 
             try
             {
-                string[] keys = Registry.LocalMachine.OpenSubKey("Software\\Classes\\Drive\\ShellEx\\ContextMenuHandlers").GetSubKeyNames();
+                RegistryKey handlersKey = Registry.LocalMachine.OpenSubKey("Software\\Classes\\Drive\\ShellEx\\ContextMenuHandlers");
+                string[] keys = handlersKey.GetSubKeyNames();
+                handlersKey.Close();
 
                 foreach (string name in keys)
                 {
@@ -458,7 +464,9 @@ namespace WindowsDynamicRegistryTweaker
 
             try
             {
-                string[] keys = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\Directory\\Background\\shellex\\ContextMenuHandlers").GetSubKeyNames();
+                RegistryKey handlersKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\Directory\\Background\\shellex\\ContextMenuHandlers");
+                string[] keys = handlersKey.GetSubKeyNames();
+                handlersKey.Close();
 
                 foreach (string name in keys)
                 {
@@ -626,7 +634,9 @@ namespace WindowsDynamicRegistryTweaker
                 {
                     // the item keeps its key; its value is found by the name (SubItems[2]) shown, or else by the path (SubItems[3]) shown
                     RegistryKey root = e.Item.Name.StartsWith("HKEY_CURRENT_USER", StringComparison.OrdinalIgnoreCase) ? Registry.CurrentUser : Registry.LocalMachine;
-                    string[] names = root.OpenSubKey(e.Item.Name.Substring(e.Item.Name.IndexOf('\\') + 1)).GetValueNames();
+                    RegistryKey runKey = root.OpenSubKey(e.Item.Name.Substring(e.Item.Name.IndexOf('\\') + 1));
+                    string[] names = runKey.GetValueNames();
+                    runKey.Close();
                     bool named = Array.IndexOf(names, e.Item.SubItems[2].Text) >= 0;
                     foreach (string name in names)
                     {

@@ -19,7 +19,7 @@ namespace WindowsDynamicRegistryTweaker
     }
 
     /// <summary>
-    /// shell32.dll, for the icons of the autorun entries
+    /// shell32.dll and user32.dll, for the icons of the autorun entries
     /// </summary>
     class Win32
     {
@@ -28,5 +28,8 @@ namespace WindowsDynamicRegistryTweaker
 
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref Shfileinfo psfi, uint cbSizeFileInfo, uint uFlags);
+
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
     }
 }

@@ -29,6 +29,9 @@ public class AutorunTests
         Registry.SetValue(UserOnce, "Setup", "-" + program);
         Registry.SetValue(UserRun, "Sync", program);
         Registry.SetValue(UserRun, "Helper", "\"" + program + "\" /helper");
+        string dashed = Path.Combine(Environment.GetEnvironmentVariable("STUB_ROOT"), "my-tool.exe");
+        File.WriteAllText(dashed, "MZ tool");
+        Registry.SetValue(UserRun, "Tool", dashed + " -minimized");
 
         Form1 form = Window.Start(3);
         ListViewItem tray = Entry(form, "Tray");
@@ -38,6 +41,7 @@ public class AutorunTests
         Assert.Equal(program, tray.SubItems[3].Text);
         ListViewItem missing = Entry(form, "missing");
         Assert.Equal(Color.Red, missing.SubItems[3].ForeColor);
+        Assert.Equal(dashed, Entry(form, "Tool").SubItems[3].Text);
         ListViewItem setup = Entry(form, "Setup");
         Assert.Same(Window.Get<ListView>(form, "lvAutorun").Groups[1], setup.Group);
         Assert.False(setup.Checked);
