@@ -15,10 +15,13 @@ namespace WindowsDynamicRegistryTweaker
             List<String> existingFrameworks = new List<string>();
             RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP");
             String[] topLevelKeyNames = rootKey.GetSubKeyNames();
+            rootKey.Close();
 
             foreach (String key in topLevelKeyNames)
             {
-                String[] subKeyNames = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\" + key).GetSubKeyNames();
+                RegistryKey frameworkKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\" + key);
+                String[] subKeyNames = frameworkKey.GetSubKeyNames();
+                frameworkKey.Close();
                 String install = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\NET Framework Setup\NDP\" + key, "Install", "-1").ToString();
                 String version;
 
