@@ -1,6 +1,7 @@
 /* Stand-in for shell32.dll on this host: SHGetFileInfo hands back a real icon handle (a GDI+
  * icon, as Mono's System.Drawing uses them) for an existing file, coloured after the file's
- * first bytes, 16x16 with SHGFI_SMALLICON and 32x32 without. Returns 0 for a missing file. */
+ * first bytes, 16x16 with SHGFI_SMALLICON and 32x32 without. Returns 0 for a missing file. A backslash
+ * in the path is a folder separator, as MONO_IOMAP=all makes it for the program's own file access. */
 #include <stdio.h>
 #include <stdint.h>
 
@@ -17,12 +18,18 @@ int GdipDisposeImage(void *image);
 
 uintptr_t SHGetFileInfo(const char *path, unsigned int attributes, SHFILEINFO *info, unsigned int size, unsigned int flags)
 {
-    FILE *file = path ? fopen(path, "rb") : NULL;
+    char unixPath[4096];
+    FILE *file;
     uint32_t colour = 0x808080;
     int c, i, n = (flags & SHGFI_SMALLICON) ? 16 : 32;
     void *bitmap = NULL;
 
-    if (!file)
+    if (!path)
+        return 0;
+    for (i = 0; path[i] && i < (int)sizeof unixPath - 1; i++)
+        unixPath[i] = path[i] == '\\' ? '/' : path[i];
+    unixPath[i] = 0;
+    if (!(file = fopen(unixPath, "rb")))
         return 0;
     for (i = 0; i < 64 && (c = fgetc(file)) != EOF; i++)
         colour = colour * 31 + (uint32_t)c;
